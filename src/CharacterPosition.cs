@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace PelreLin
+{
+    public class CharacterPosition : MonoBehaviour
+    {
+    }
+}
