@@ -1212,18 +1212,64 @@ namespace PelreLin
 
         public IEnumerator Social_SendMessage(string gamerInDate, string roomName)
         {
+            BackendReturnObject bro = null;
+            Backend.Social.Message.SendMessage(gamerInDate, roomName, (callback) =>
+            {
+                bro = callback;
+            });
+
+            while (bro == null)
+            {
+                yield return YieldInstructionCache.WaitForEndOfFrame;
+            }
+
+            if (BackendIsDevelop())
+                Debug.LogFormat("Backend.Social.Message.SendMessage {0}", bro);
             yield break;
            
         }
 
         public IEnumerator Social_GetReceivedMessageList()
         {
+            BackendReturnObject bro = null;
+            Backend.Social.Message.GetReceivedMessageList((callback) =>
+            {
+                bro = callback;
+            });
+
+            while (bro == null)
+            {
+                yield return YieldInstructionCache.WaitForEndOfFrame;
+            }
+
+            if (bro.IsSuccess())
+            {
+                var jsonData = JSONObject.Create(bro.GetReturnValue(), -2, false, false)["rows"];
+
+                GameInfoDataBase.GetInstance().AddSocialData("GetReceivedMessageList", jsonData);
+            }
             yield break;
                      
         }
 
         public IEnumerator Social_InviteDeleteReceivedMessage(string messageIndate)
         {
+            BackendReturnObject bro = null;
+            Backend.Social.Message.DeleteReceivedMessage(messageIndate, (callback) =>
+            {
+                bro = callback;
+            });
+
+            while (bro == null)
+            {
+                yield return YieldInstructionCache.WaitForEndOfFrame;
+            }
+
+            if (BackendIsDevelop())
+                Debug.LogFormat("Backend.Social.Message.DeleteReceivedMessage {0}", bro);
+
+            //지운 메시지가 다시 뜨지 않도록 받은 메시지 목록 갱신
+            yield return StartCoroutine(Social_GetReceivedMessageList());
             yield break;
         }
 

@@ -86,7 +86,7 @@ namespace PelreLin
 
                     if (temp.Count > 0)
                     {
-                        obj_userFreedomInfo = null;
+                        obj_userFreedomInfo = temp[0];
                     }
                 }
             }

@@ -40,7 +40,8 @@ namespace PelreLin
             Wating,
             PlayCountDown,
             Play, GameOver,
-            Tutorial
+            Tutorial,
+            None
         }
 
         [SerializeField]

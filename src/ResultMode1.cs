@@ -4,7 +4,7 @@ using UnityEngine;
 namespace PelreLin
 {
     /// <summary>
-    /// Result panel for mode 1. The rank passed in is not written to TXTRank.
+    /// Result panel for mode 1: rank, score, dance play time and coin.
     /// </summary>
     public class ResultMode1 : MonoBehaviour
     {
@@ -15,6 +15,7 @@ namespace PelreLin
 
         public void SetData (int _rank, int _score, int _dancePlayTime, int coin)
         {
+            TXTRank.text = $"{_rank}";
             // Play time is shown in whole seconds, e.g. 95 gives "95sec".
             TXTDancePlayTime.text = $"{_dancePlayTime}sec";
             TXTScore.text = $"{_score}";

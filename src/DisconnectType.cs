@@ -1,0 +1,8 @@
+namespace PelreLin
+{
+    public enum DisconnectType
+    {
+        None,
+        ReGameEndVideoPlay
+    }
+}

@@ -1,0 +1,8 @@
+namespace PelreLin
+{
+    public enum PlayGameMode
+    {
+        Mode1,
+        Mode2
+    }
+}

@@ -1,0 +1,11 @@
+namespace PelreLin
+{
+    public enum PlayerAniState
+    {
+        Idle,
+        Dance,
+        Stun,
+        StunStopAni,
+        Die
+    }
+}

@@ -1,0 +1,8 @@
+namespace PelreLin
+{
+    public enum StoreType
+    {
+        GOOGLE,
+        ONE_STORE
+    }
+}
