@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: assets, rendering/physics/audio components as plain holders, and
-// an Animator that keeps its parameters and the state it was last told to play.
+// Stand-in for the Unity engine: assets, render/physics/audio holders and the Animator.
 using System;
 using System.Collections.Generic;
 using System.Text;

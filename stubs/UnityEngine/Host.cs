@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: the frame loop, lifecycle calls, coroutines and object copies
-// that the engine runs; Host is the part the host program (example, tests) drives.
+// Stand-in for the Unity engine: the frame loop the host drives, lifecycle calls, coroutines, copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,11 +110,6 @@ namespace UnityEngine
         {
             foreach (var b in behaviours.ToArray())
                 if (b.live && b.started && !b.destroyed) Call(b, Method(b.GetType(), name), null);
-        }
-
-        internal static void Broadcast(string name)
-        {
-            foreach (var b in behaviours.ToArray()) if (b.live) Call(b, Method(b.GetType(), name), null);
         }
 
         internal static void SyncTree(GameObject go)

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: Debug, Time, Input, PlayerPrefs, Application, Screen, Resources,
-// Social, attributes and enums.
+// Stand-in for the Unity engine: Debug, Time, Input, PlayerPrefs, Application, Resources, Social.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -162,9 +161,7 @@ namespace UnityEngine
         public static void Quit()
         {
             Console.WriteLine("Application.Quit");
-            if (isQuitting) return;
             isQuitting = true;
-            Host.Broadcast("OnApplicationQuit");
         }
 
         internal static void Reset()

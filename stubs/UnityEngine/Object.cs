@@ -257,7 +257,7 @@ namespace UnityEngine
             if (routine == null) throw new ArgumentNullException(nameof(routine));
             if (!go.activeInHierarchy || destroyed)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             var co = new Coroutine(this, routine);

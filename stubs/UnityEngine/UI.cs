@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: UnityEvent, the event-system interfaces and the UI components as
-// plain holders of what the code sets and reads.
+// Stand-in for the Unity engine: UnityEvent, event-system interfaces, UI components as plain holders.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;

@@ -1,0 +1,230 @@
+// The host's scenes: builds in code the objects each scene holds, as the editor would have laid them
+// out, and registers the scenes by build index (0 sign-in, 1 home, 2 mode 1, 3 mode 2).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BackEnd;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace PelreLin.Example
+{
+    /// <summary>Fills a list that no game code starts, as the list's scene set it up.</summary>
+    public class InitOnStart : MonoBehaviour
+    {
+        void Start() => GetComponent<LoopScrollRect>().RefillCells();
+    }
+
+    public static class Scenes
+    {
+        // The cell each list shows, by the list's starter or by the field that holds the list.
+        static readonly Dictionary<string, Type> cells = new Dictionary<string, Type>
+        {
+            ["ListInitFriend"] = typeof(ListInfoFriendCallback),
+            ["ListInitFriendSendRequest"] = typeof(ListInfoFriendSendRequestCallback),
+            ["ListInitFriendReceivesRequest"] = typeof(ListInfoFriendReceivesRequestCallback),
+            ["ListInitRank1DayHighScore"] = typeof(ListInfoRank1DayHighScoreCallaback),
+            ["ListInitRank7DayHighScore"] = typeof(ListInfoRank7DayHighScoreCallaback),
+            ["ListInitRank30DayHighScore"] = typeof(ListInfoRank30DayHighScoreCallaback),
+            ["ListInitRankUnlimitedHighScore"] = typeof(ListInfoRankUnlimitedHighScoreCallback),
+            ["ListInitRankUnlimitedMode1HighScore"] = typeof(ListInfoRankMode1UnlimitedHighScoreCallback),
+            ["ListInitRankUnlimitedMode2HighScore"] = typeof(ListInfoRankMode2UnlimitedHighScoreCallback),
+            ["ListInitScore"] = typeof(ListInfoCharacterCallback),
+            ["ListInitChat"] = typeof(ListInfoChatCallback),
+            ["roomList"] = typeof(ListInfoRoomCallaback),
+            ["danceList"] = typeof(ListInfoCallbackInventoryDance),
+            ["faceList"] = typeof(ListInfoCallbackInventoryFace),
+            ["ShopGold"] = typeof(ListInfoCallbackShopGold),
+            ["ShopTBC"] = typeof(ListInfoCallbackShopTBC),
+            ["InviteList"] = typeof(ListInfoFriendInviteCallback),
+        };
+
+        static readonly List<Component> built = new List<Component>();
+
+        /// <summary>Registers the scenes and prefabs and loads the sign-in scene.</summary>
+        public static void Start()
+        {
+            SceneManager.RegisterScene(0, "Init", SignIn);
+            SceneManager.RegisterScene(1, "Home", Home);
+            SceneManager.RegisterScene(2, "Mode1", Round);
+            SceneManager.RegisterScene(3, "Mode2", Round);
+            SceneManager.LoadScene(0);
+        }
+
+        static void SignIn()
+        {
+            var signUp = Root<BackendSignUp>();
+            signUp.theBackendSettings = new TheBackendSettings();
+            Root<TextTableCsv>();
+            Root<InitBackentScene>();
+            Finish();
+        }
+
+        static void Home()
+        {
+            Prefabs();
+            Root<AudioManager>();
+            Root<NotificationContentWindow>();
+            var main = Root<UIMain>();
+            foreach (Type t in new[] { typeof(FriendListMng), typeof(RankListMng), typeof(InventoryMng), typeof(Setting),
+                typeof(SettingServerChange), typeof(AttendRewardMng), typeof(CachaObjectShake), typeof(GetUpdateInviteMessage),
+                typeof(POPUPMng) })
+                Root(t);
+            List("ShopGold", GameInfoTable.GetInstance().shopGold.Length);
+            List("ShopTBC", GameInfoTable.GetInstance().shopTBC.Length);
+            Finish();
+        }
+
+        static void Round()
+        {
+            Prefabs();
+            Root<AudioManager>();
+            Root<NotificationContentWindow>();
+            var rig = new GameObject("CameraRig", typeof(FollowTarget));
+            var cam = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            cam.transform.SetParent(rig.transform);
+            built.Add(rig.GetComponent<FollowTarget>());
+            var gm = Root<GameManager>();
+            gm.gameObject.AddComponent<PhotonView>();
+            gm.shakeCamera = cam.AddComponent<ShakeCamera>();
+            Root<UIGame>().gameObject.AddComponent<PhotonView>();
+            Root<GameModeResultWindow>();
+            var teacher = Root<TeacherManager>();
+            teacher.gameObject.AddComponent<PhotonView>();
+            teacher.gameObject.AddComponent<Animator>().AddBehaviour(ScriptableObject.CreateInstance<StateMachineTeacher>());
+            gm.teams = Enumerable.Range(0, 4).Select(i => new Team { name = "Team" + i, material = new Material(),
+                spawn = new GameObject("Spawn" + i, typeof(BoxCollider)).transform, deskSpwn = new GameObject("Desk" + i).transform }).ToArray();
+            List("InviteList", 0);
+            Finish();
+        }
+
+        // The characters' prefabs, made once: what players, bots and previews are copied from.
+        static void Prefabs()
+        {
+            var nm = Root<NetworkManagerCustom>();
+            nm.playerPrefabs = Models("Player", typeof(Rigidbody), typeof(PhotonView), typeof(Shoot), typeof(Player));
+            nm.playerAIBot = Models("AIBot", typeof(PhotonView), typeof(PlayerAIBot));
+            nm.playerCharStatus = Models("Character");
+        }
+
+        static GameObject[] Models(string name, params Type[] types)
+        {
+            return Enumerable.Range(0, 3).Select(i =>
+            {
+                var prefab = Resources.Load<GameObject>(name + i);
+                if (prefab != null) return prefab;
+                prefab = Host.Prefab(name + i);
+                prefab.AddComponent<Animator>();
+                Wire(prefab.AddComponent<CharacterStatus>());
+                foreach (Type t in types) Wire(prefab.AddComponent(t));
+                Host.RegisterResource(prefab.name, prefab);
+                return prefab;
+            }).ToArray();
+        }
+
+        static T Root<T>() where T : Component => (T)Root(typeof(T));
+
+        static Component Root(Type type)
+        {
+            var go = new GameObject(type.Name);
+            Component c = go.AddComponent(type);
+            built.Add(c);
+            return c;
+        }
+
+        // Wires every component built in this scene, then lets the engine wake them.
+        static void Finish()
+        {
+            for (int i = 0; i < built.Count; i++) Wire(built[i]);
+            built.Clear();
+        }
+
+        static void List(string key, int count)
+        {
+            var scroll = Root<LoopVerticalScrollRect>();
+            scroll.gameObject.name = key;
+            scroll.totalCount = count;
+        }
+
+        static void Wire(object target)
+        {
+            for (Type t = target.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                    if (f.GetCustomAttribute<HideInInspector>() != null || f.IsInitOnly) continue;
+                    object v = f.GetValue(target);
+                    if (v is Array a && a.Length > 0 || v != null && !(v is Array) && !(v is UnityEngine.Object o && o == null)) continue;
+                    Transform parent = target is Component c ? c.transform : null;
+                    object made = Make(f.FieldType, f.Name, parent);
+                    if (made != null) f.SetValue(target, made);
+                }
+            if (target is Component comp && (target is ListInitBase || target is LoopVerticalScrollRect)) Scroll(comp);
+        }
+
+        static readonly Type[] assets = { typeof(Sprite), typeof(Material), typeof(AudioClip), typeof(Avatar), typeof(RuntimeAnimatorController) };
+
+        static bool Makeable(Type type) => type == typeof(GameObject) || assets.Contains(type)
+            || typeof(Component).IsAssignableFrom(type) && (!type.IsAbstract || type.Assembly == typeof(UIMain).Assembly);
+
+        static object Make(Type type, string name, Transform parent)
+        {
+            if (type.IsArray)
+            {
+                Type e = type.GetElementType();
+                if (!Makeable(e)) return null;
+                int n = type.GetArrayRank() == 2 ? 3 : 6;
+                Array arr = type.GetArrayRank() == 2 ? Array.CreateInstance(e, n, n) : Array.CreateInstance(e, n);
+                if (arr.Rank == 2)
+                    for (int i = 0; i < n; i++) for (int j = 0; j < n; j++) arr.SetValue(Make(e, name + i + j, parent), i, j);
+                else
+                    for (int i = 0; i < n; i++) arr.SetValue(Make(e, name + i, parent), i);
+                return arr;
+            }
+            if (!Makeable(type)) return null;
+            if (assets.Contains(type)) return Activator.CreateInstance(type);
+            if (type == typeof(GameObject))
+            {
+                var obj = new GameObject(name);
+                obj.transform.SetParent(parent);
+                obj.SetActive(false);
+                return obj;
+            }
+            if (!typeof(Transform).IsAssignableFrom(type) && parent.GetComponent(type) != null) return parent.GetComponent(type);
+            Component found = built.FirstOrDefault(b => type.IsInstanceOfType(b) && b.gameObject.name == type.Name);
+            if (found != null) return found;
+            if (type.IsAbstract) return null;
+            var panel = new GameObject(name + "Panel");
+            panel.transform.SetParent(parent);
+            var go = new GameObject(name);
+            go.transform.SetParent(panel.transform);
+            Component c = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.AddComponent(type);
+            if (c is InputField input)
+            {
+                var ph = new GameObject(name + "Placeholder", typeof(Text));
+                ph.transform.SetParent(go.transform);
+                input.placeholder = ph.GetComponent<Text>();
+            }
+            if (type.Assembly == typeof(UIMain).Assembly || c is LoopVerticalScrollRect) built.Add(c);
+            return c;
+        }
+
+        // A list: its content, a view ten rows high, and a prefab of its cell.
+        static void Scroll(Component owner)
+        {
+            var scroll = owner.GetComponent<LoopVerticalScrollRect>() ?? owner.gameObject.AddComponent<LoopVerticalScrollRect>();
+            if (scroll.prefab != null) return;
+            string key = cells.ContainsKey(owner.GetType().Name) ? owner.GetType().Name : owner.gameObject.name;
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(400, 1000);
+            scroll.content = (RectTransform)new GameObject("Content").transform;
+            scroll.content.SetParent(scroll.transform);
+            GameObject cell = Host.Prefab(cells[key].Name);
+            cell.AddComponent<LayoutElement>().preferredHeight = 100;
+            Wire(cell.AddComponent(cells[key]));
+            scroll.prefab = cell;
+            if (scroll.totalCount > 0) scroll.gameObject.AddComponent<InitOnStart>();
+        }
+    }
+}
