@@ -39,6 +39,16 @@ namespace PelreLin.Example
                 case "type":
                     Find(w[1]).GetComponent<InputField>().text = line.Split(' ', 3)[2];
                     break;
+                case "open":
+                    Transform panel = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.Find(w[1])).FirstOrDefault(t => t != null);
+                    if (panel == null) throw new ArgumentException("no object " + w[1] + " under an active one");
+                    panel.gameObject.SetActive(true);
+                    Host.Frame();
+                    break;
+                case "close":
+                    Find(w[1]).SetActive(false);
+                    Host.Frame();
+                    break;
                 case "touch":
                     Input.SetTouch(w[1] == "down");
                     Host.Frame();
@@ -54,7 +64,7 @@ namespace PelreLin.Example
                     foreach (string s in Show()) Console.WriteLine(s);
                     break;
                 default:
-                    Console.WriteLine("commands: press OBJECT METHOD [ARG] | type OBJECT TEXT | touch down|up | key escape | wait SECONDS | show");
+                    Console.WriteLine("commands: press OBJECT METHOD [ARG] | open OBJECT | close OBJECT | type OBJECT TEXT | touch down|up | key escape | wait SECONDS | show");
                     break;
             }
         }

@@ -41,6 +41,9 @@ namespace PelreLin.Example
             ["InviteList"] = typeof(ListInfoFriendInviteCallback),
         };
 
+        // Arrays that hold more than six: a mark per language and per Photon region.
+        static readonly Dictionary<string, int> sizes = new Dictionary<string, int> { ["IMGSelectLanguage"] = 10, ["IMG_regionCode"] = 13 };
+
         static readonly List<Component> built = new List<Component>();
 
         /// <summary>Registers the scenes and prefabs and loads the sign-in scene.</summary>
@@ -59,6 +62,7 @@ namespace PelreLin.Example
             signUp.theBackendSettings = new TheBackendSettings();
             Root<TextTableCsv>();
             Root<InitBackentScene>();
+            new GameObject("TXT_tip", typeof(Text), typeof(SetTextTip));
             Finish();
         }
 
@@ -71,7 +75,17 @@ namespace PelreLin.Example
             foreach (Type t in new[] { typeof(FriendListMng), typeof(RankListMng), typeof(InventoryMng), typeof(Setting),
                 typeof(SettingServerChange), typeof(AttendRewardMng), typeof(CachaObjectShake), typeof(GetUpdateInviteMessage),
                 typeof(POPUPMng) })
-                Root(t);
+            {
+                Component c = Root(t);
+                // The settings windows start closed, under the home screen.
+                if (c is Setting || c is SettingServerChange)
+                {
+                    c.transform.SetParent(main.transform);
+                    c.gameObject.SetActive(false);
+                }
+            }
+            new GameObject("TXT_goldLabel", typeof(Text), typeof(SetText)).GetComponent<SetText>().textIdx = 2015;
+            new GameObject("TXT_diaLabel", typeof(Text), typeof(SetText)).GetComponent<SetText>().textIdx = 2016;
             List("ShopGold", GameInfoTable.GetInstance().shopGold.Length);
             List("ShopTBC", GameInfoTable.GetInstance().shopTBC.Length);
             Finish();
@@ -155,6 +169,7 @@ namespace PelreLin.Example
                 {
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (f.GetCustomAttribute<HideInInspector>() != null || f.IsInitOnly) continue;
+                    if (f.Name == "CLR_alpha1") f.SetValue(target, Color.white); // the selected mark (CLR_alpha0 stays clear)
                     object v = f.GetValue(target);
                     if (v is Array a && a.Length > 0 || v != null && !(v is Array) && !(v is UnityEngine.Object o && o == null)) continue;
                     Transform parent = target is Component c ? c.transform : null;
@@ -175,7 +190,7 @@ namespace PelreLin.Example
             {
                 Type e = type.GetElementType();
                 if (!Makeable(e)) return null;
-                int n = type.GetArrayRank() == 2 ? 3 : 6;
+                int n = type.GetArrayRank() == 2 ? 3 : sizes.TryGetValue(name, out int size) ? size : 6;
                 Array arr = type.GetArrayRank() == 2 ? Array.CreateInstance(e, n, n) : Array.CreateInstance(e, n);
                 if (arr.Rank == 2)
                     for (int i = 0; i < n; i++) for (int j = 0; j < n; j++) arr.SetValue(Make(e, name + i + j, parent), i, j);

@@ -517,8 +517,8 @@ namespace BackEnd
 
         public static class Android
         {
-            public static BackendReturnObject PutDeviceToken() => SignedIn(a => { a.deviceToken = true; return Done(); });
-            public static BackendReturnObject DeleteDeviceToken() => SignedIn(a => { a.deviceToken = false; return Done(); });
+            public static BackendReturnObject PutDeviceToken() => SignedIn(a => { a.deviceToken = true; Save(); return Done(); });
+            public static BackendReturnObject DeleteDeviceToken() => SignedIn(a => { a.deviceToken = false; Save(); return Done(); });
         }
     }
 }
