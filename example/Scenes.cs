@@ -75,6 +75,7 @@ namespace PelreLin.Example
             List("ShopGold", GameInfoTable.GetInstance().shopGold.Length);
             List("ShopTBC", GameInfoTable.GetInstance().shopTBC.Length);
             Finish();
+            UnityEngine.Object.FindObjectOfType<POP_InventoryItemBuy>().gameObject.SetActive(false);
         }
 
         static void Round()

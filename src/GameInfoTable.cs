@@ -42,8 +42,8 @@ namespace PelreLin
         private AccessorieBody accessorieBody = new AccessorieBody { table_key = "accessorieBody", idx_property_key = "_IdxAccessorieBody", limit = 6 };
         private AccessorieWeaponR accessorieWeaponR = new AccessorieWeaponR { table_key = "accessorieWeaponR", idx_property_key = "_IdxAccessorieWeaponR", limit = 6 };
 
-        private Face face = new Face { table_key = "face", idx_property_key = "_IdxFace", limit = 5, item_sprite = new Sprite[5], item_gray_sprite = new Sprite[5] };
-        private Dance dance = new Dance { table_key = "dance", idx_property_key = "_IdxDance", limit = 5, item_sprite = new Sprite[5], item_gray_sprite = new Sprite[5] };
+        private Face face = new Face { table_key = "face", idx_property_key = "_IdxFace", limit = 5, item_sprite = Icons("face", 5), item_gray_sprite = Icons("face_gray", 5) };
+        private Dance dance = new Dance { table_key = "dance", idx_property_key = "_IdxDance", limit = 5, item_sprite = Icons("dance", 5), item_gray_sprite = Icons("dance_gray", 5) };
 
         private GachaData gacha = new GachaData
         {
@@ -79,15 +79,17 @@ namespace PelreLin
             idx_property_key = new string[] { "_IdxCharacter", "_IdxAccessorieHead", "_IdxAccessorieBody", "_IdxAccessorieWeaponR", "_IdxDance", "_IdxFace", "nickname", "mode1Rank", "mode2Rank" }
         };
 
+        static readonly Sprite goldIcon = new Sprite { name = "gold" }, diaIcon = new Sprite { name = "dia" };
+
         private AttendanceReward[] attendanceReward = new AttendanceReward[]
         {
-            new AttendanceReward { rKey = "gold", rVal = 500 },
-            new AttendanceReward { rKey = "gold", rVal = 1000 },
-            new AttendanceReward { rKey = "tbc2", rVal = 5 },
-            new AttendanceReward { rKey = "gold", rVal = 1500 },
-            new AttendanceReward { rKey = "gold", rVal = 2000 },
-            new AttendanceReward { rKey = "tbc2", rVal = 10 },
-            new AttendanceReward { rKey = "gold", rVal = 3000 },
+            new AttendanceReward { rKey = "gold", rVal = 500, sprite = goldIcon },
+            new AttendanceReward { rKey = "gold", rVal = 1000, sprite = goldIcon },
+            new AttendanceReward { rKey = "tbc2", rVal = 5, sprite = diaIcon },
+            new AttendanceReward { rKey = "gold", rVal = 1500, sprite = goldIcon },
+            new AttendanceReward { rKey = "gold", rVal = 2000, sprite = goldIcon },
+            new AttendanceReward { rKey = "tbc2", rVal = 10, sprite = diaIcon },
+            new AttendanceReward { rKey = "gold", rVal = 3000, sprite = goldIcon },
         };
 
         // 캐릭터 번호 -> 프리팹 번호 (0 Bunny, 1 Cat, 2 Bear)
@@ -106,6 +108,15 @@ namespace PelreLin
             new ShopTBC { productId = "dia_100" },
             new ShopTBC { productId = "dia_300" },
         };
+
+        // 아이콘 자리 (빈 스프라이트)
+        static Sprite[] Icons(string name, int count)
+        {
+            Sprite[] icons = new Sprite[count];
+            for (int i = 0; i < count; i++)
+                icons[i] = new Sprite { name = name + i };
+            return icons;
+        }
 
         public Data[] GetTable_Data() { return data; }
         public Character GetTable_Character() { return character; }
