@@ -75,6 +75,8 @@ namespace PelreLin.Example
             List("ShopGold", GameInfoTable.GetInstance().shopGold.Length);
             List("ShopTBC", GameInfoTable.GetInstance().shopTBC.Length);
             Finish();
+            // The mode 2 ranking waits behind its tab.
+            UnityEngine.Object.FindObjectOfType<RankListMng>().listInitRankUnlimitedMode2HighScore.gameObject.SetActive(false);
         }
 
         static void Round()
