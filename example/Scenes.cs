@@ -90,6 +90,8 @@ namespace PelreLin.Example
             List("ShopTBC", GameInfoTable.GetInstance().shopTBC.Length);
             Finish();
             UnityEngine.Object.FindObjectOfType<POP_InventoryItemBuy>().gameObject.SetActive(false);
+            // The mode 2 ranking waits behind its tab.
+            UnityEngine.Object.FindObjectOfType<RankListMng>().listInitRankUnlimitedMode2HighScore.gameObject.SetActive(false);
         }
 
         static void Round()
