@@ -1,5 +1,5 @@
 // The host's scenes: builds in code the objects each scene holds, as the editor would have laid them
-// out, and registers the scenes by build index (0 sign-in, 1 home, 2 mode 1, 3 mode 2).
+// out, and registers the scenes by build index (0 sign-in, 1 home, 2 mode 1, 3 mode 2, 4 dance stage).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +50,7 @@ namespace PelreLin.Example
             SceneManager.RegisterScene(1, "Home", Home);
             SceneManager.RegisterScene(2, "Mode1", Round);
             SceneManager.RegisterScene(3, "Mode2", Round);
+            SceneManager.RegisterScene(4, "dance_mocap_01", Stage);
             SceneManager.LoadScene(0);
         }
 
@@ -100,6 +101,14 @@ namespace PelreLin.Example
             Finish();
         }
 
+        // Parts no game scene holds: a camera that follows the player, and the bots' name board.
+        static void Stage()
+        {
+            Root<dance_mocap_01_follow_player>().Player = new GameObject("Player");
+            Root<ADDADAD>().gameObject.AddComponent<Text>();
+            Finish();
+        }
+
         // The characters' prefabs, made once: what players, bots and previews are copied from.
         static void Prefabs()
         {
@@ -116,9 +125,12 @@ namespace PelreLin.Example
                 var prefab = Resources.Load<GameObject>(name + i);
                 if (prefab != null) return prefab;
                 prefab = Host.Prefab(name + i);
-                prefab.AddComponent<Animator>();
-                Wire(prefab.AddComponent<CharacterStatus>());
+                var animator = prefab.AddComponent<Animator>();
+                var status = prefab.AddComponent<CharacterStatus>();
+                Wire(status);
                 foreach (Type t in types) Wire(prefab.AddComponent(t));
+                // A preview gets its Animator from CharacterStatus.SetData.
+                if (types.Length == 0) { UnityEngine.Object.DestroyImmediate(animator); status.animator = null; }
                 Host.RegisterResource(prefab.name, prefab);
                 return prefab;
             }).ToArray();
