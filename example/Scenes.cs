@@ -17,6 +17,16 @@ namespace PelreLin.Example
         void Start() => GetComponent<LoopScrollRect>().RefillCells();
     }
 
+    /// <summary>A tab's panel: shown, it hides the other tabs' panels beside it, as the tab buttons do.</summary>
+    public class TabPanel : MonoBehaviour
+    {
+        void OnEnable()
+        {
+            foreach (Transform t in transform.parent)
+                if (t != transform && t.GetComponent<TabPanel>() != null) t.gameObject.SetActive(false);
+        }
+    }
+
     public static class Scenes
     {
         // The cell each list shows, by the list's starter or by the field that holds the list.
@@ -75,6 +85,28 @@ namespace PelreLin.Example
             List("ShopGold", GameInfoTable.GetInstance().shopGold.Length);
             List("ShopTBC", GameInfoTable.GetInstance().shopTBC.Length);
             Finish();
+            Friends(UnityEngine.Object.FindObjectOfType<FriendListMng>());
+        }
+
+        // The friends screen: a nickname field, tabs that show one list's panel at a time, and the
+        // info popup closed, with no previews of its own (it copies the characters' prefabs).
+        static void Friends(FriendListMng mng)
+        {
+            var input = new GameObject("InputFieldFriendNickName", typeof(InputField));
+            input.transform.SetParent(mng.transform);
+            var text = new GameObject("InputFieldFriendNickNameText", typeof(Text));
+            text.transform.SetParent(input.transform);
+            input.GetComponent<InputField>().textComponent = text.GetComponent<Text>();
+            foreach (ListInitBase list in mng.GetComponentsInChildren<ListInitBase>())
+            {
+                list.transform.parent.gameObject.AddComponent<TabPanel>();
+                if (!(list is ListInitFriend)) list.transform.parent.gameObject.SetActive(false);
+            }
+            var popup = mng.GetComponentInChildren<POPUP_FriendInfoView>();
+            var previews = typeof(POPUP_FriendInfoView).GetField("characterStatus_infoView", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (CharacterStatus c in (CharacterStatus[])previews.GetValue(popup)) UnityEngine.Object.Destroy(c.transform.parent.gameObject);
+            previews.SetValue(popup, new CharacterStatus[0]);
+            popup.gameObject.SetActive(false);
         }
 
         static void Round()
@@ -96,7 +128,7 @@ namespace PelreLin.Example
             teacher.gameObject.AddComponent<Animator>().AddBehaviour(ScriptableObject.CreateInstance<StateMachineTeacher>());
             gm.teams = Enumerable.Range(0, 4).Select(i => new Team { name = "Team" + i, material = new Material(),
                 spawn = new GameObject("Spawn" + i, typeof(BoxCollider)).transform, deskSpwn = new GameObject("Desk" + i).transform }).ToArray();
-            List("InviteList", 0);
+            List("InviteList", GameInfoDataBase.GetInstance().GetAllMyFriends().Count);
             Finish();
         }
 

@@ -1267,9 +1267,6 @@ namespace PelreLin
 
             if (BackendIsDevelop())
                 Debug.LogFormat("Backend.Social.Message.DeleteReceivedMessage {0}", bro);
-
-            //지운 메시지가 다시 뜨지 않도록 받은 메시지 목록 갱신
-            yield return StartCoroutine(Social_GetReceivedMessageList());
             yield break;
         }
 
