@@ -23,6 +23,8 @@ namespace PelreLin.Tests
             Environment.SetEnvironmentVariable("PELRELIN_ACCOUNT", account);
             Environment.SetEnvironmentVariable("PELRELIN_SERVER_CONFIG", config);
             Host.Reset();
+            // A start is a new process: the client's copy of the server rows starts empty too.
+            typeof(GameInfoDataBase).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             Scenes.Start();
             Host.Run(2f);
         }
