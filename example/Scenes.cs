@@ -68,6 +68,7 @@ namespace PelreLin.Example
             Root<AudioManager>();
             Root<NotificationContentWindow>();
             var main = Root<UIMain>();
+            new GameObject("InputFieldRoomName", typeof(InputField)).transform.SetParent(main.transform);
             foreach (Type t in new[] { typeof(FriendListMng), typeof(RankListMng), typeof(InventoryMng), typeof(Setting),
                 typeof(SettingServerChange), typeof(AttendRewardMng), typeof(CachaObjectShake), typeof(GetUpdateInviteMessage),
                 typeof(POPUPMng) })
@@ -89,15 +90,29 @@ namespace PelreLin.Example
             var gm = Root<GameManager>();
             gm.gameObject.AddComponent<PhotonView>();
             gm.shakeCamera = cam.AddComponent<ShakeCamera>();
-            Root<UIGame>().gameObject.AddComponent<PhotonView>();
-            Root<GameModeResultWindow>();
+            var ui = Root<UIGame>();
+            ui.gameObject.AddComponent<PhotonView>();
+            var result = Root<GameModeResultWindow>();
             var teacher = Root<TeacherManager>();
             teacher.gameObject.AddComponent<PhotonView>();
-            teacher.gameObject.AddComponent<Animator>().AddBehaviour(ScriptableObject.CreateInstance<StateMachineTeacher>());
+            var look = teacher.gameObject.AddComponent<Animator>();
+            look.defaultState = "Idle";
+            look.stateLength = teacher.lookMax;
+            look.AddBehaviour(ScriptableObject.CreateInstance<StateMachineTeacher>());
             gm.teams = Enumerable.Range(0, 4).Select(i => new Team { name = "Team" + i, material = new Material(),
-                spawn = new GameObject("Spawn" + i, typeof(BoxCollider)).transform, deskSpwn = new GameObject("Desk" + i).transform }).ToArray();
+                spawn = new GameObject("Spawn" + i, typeof(BoxCollider)).transform, deskSpwn = new GameObject("Desk" + i).transform,
+                killEffect = Effect("KillEffect" + i), tchSteamSdtEffect = Effect("SteamEffect" + i) }).ToArray();
             List("InviteList", 0);
             Finish();
+            foreach (Text t in ui.killCounter) t.gameObject.AddComponent<Animator>();
+            result.gameObject.SetActive(false);
+        }
+
+        static ParticleSystem Effect(string name)
+        {
+            var go = new GameObject(name, typeof(ParticleSystem));
+            go.SetActive(false);
+            return go.GetComponent<ParticleSystem>();
         }
 
         // The characters' prefabs, made once: what players, bots and previews are copied from.
@@ -116,6 +131,7 @@ namespace PelreLin.Example
                 var prefab = Resources.Load<GameObject>(name + i);
                 if (prefab != null) return prefab;
                 prefab = Host.Prefab(name + i);
+                if (name == "Player") prefab.tag = name;
                 prefab.AddComponent<Animator>();
                 Wire(prefab.AddComponent<CharacterStatus>());
                 foreach (Type t in types) Wire(prefab.AddComponent(t));
