@@ -76,7 +76,10 @@ namespace PelreLin.Example
 
         public static GameObject Find(string name)
         {
-            GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+            // NAME#N is the N-th active object of that name, from 0 (list cells share their prefab's name).
+            int n = name.Contains('#') ? int.Parse(name.Substring(name.LastIndexOf('#') + 1)) : 0;
+            if (name.Contains('#')) name = name.Substring(0, name.LastIndexOf('#'));
+            GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).Skip(n).FirstOrDefault();
             if (go == null) throw new ArgumentException("no active object " + name);
             return go;
         }
