@@ -41,7 +41,8 @@ namespace PelreLin.Example
             ["ListInitRankUnlimitedHighScore"] = typeof(ListInfoRankUnlimitedHighScoreCallback),
             ["ListInitRankUnlimitedMode1HighScore"] = typeof(ListInfoRankMode1UnlimitedHighScoreCallback),
             ["ListInitRankUnlimitedMode2HighScore"] = typeof(ListInfoRankMode2UnlimitedHighScoreCallback),
-            ["ListInitScore"] = typeof(ListInfoCharacterCallback),
+            ["ListInitScore"] = typeof(ListInfoScoreCallback),
+            ["CharacterList"] = typeof(ListInfoCharacterCallback),
             ["ListInitChat"] = typeof(ListInfoChatCallback),
             ["roomList"] = typeof(ListInfoRoomCallaback),
             ["danceList"] = typeof(ListInfoCallbackInventoryDance),
@@ -51,8 +52,9 @@ namespace PelreLin.Example
             ["InviteList"] = typeof(ListInfoFriendInviteCallback),
         };
 
-        // Arrays that hold more than six: a mark per language and per Photon region.
-        static readonly Dictionary<string, int> sizes = new Dictionary<string, int> { ["IMGSelectLanguage"] = 10, ["IMG_regionCode"] = 13 };
+        // Arrays that hold more than six: a mark per language and per Photon region, a slot per attendance day.
+        static readonly Dictionary<string, int> sizes = new Dictionary<string, int> { ["IMGSelectLanguage"] = 10, ["IMG_regionCode"] = 13,
+            ["IMG_rewardIcon"] = 7, ["TXT_rewardName"] = 7, ["OBJ_rewardSuccess"] = 7, ["OBJ_dayEffect"] = 7 };
 
         static readonly List<Component> built = new List<Component>();
 
@@ -152,17 +154,24 @@ namespace PelreLin.Example
             gm.teams = Enumerable.Range(0, 4).Select(i => new Team { name = "Team" + i, material = new Material(),
                 spawn = new GameObject("Spawn" + i, typeof(BoxCollider)).transform, deskSpwn = new GameObject("Desk" + i).transform,
                 killEffect = Effect("KillEffect" + i), tchSteamSdtEffect = Effect("SteamEffect" + i) }).ToArray();
-            List("InviteList", GameInfoDataBase.GetInstance().GetAllMyFriends().Count);
+            Root<ListInitFriend>().gameObject.name = "InviteList";
             Finish();
             foreach (Text t in ui.killCounter) t.gameObject.AddComponent<Animator>();
             result.gameObject.SetActive(false);
         }
 
-        // Parts no game scene holds: a camera that follows the player, and the bots' name board.
+        // Parts no game scene holds: a camera that follows the player, the bots' name board, a list of
+        // character cells, a notice that hides itself, a long-press button and a direction button.
         static void Stage()
         {
             Root<dance_mocap_01_follow_player>().Player = new GameObject("Player");
             Root<ADDADAD>().gameObject.AddComponent<Text>();
+            List("CharacterList", 3);
+            var notice = Root<CloseTimeObject>();
+            notice.gameObject.AddComponent<Text>().text = "Closes in 3 seconds";
+            typeof(CloseTimeObject).GetField("fCloseTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(notice, 3f);
+            Root<ButtonLongPress>().onLongPress.AddListener(() => Debug.Log("ButtonLongPress: long press"));
+            Root<DirectionButton>();
             Finish();
         }
 
@@ -294,7 +303,7 @@ namespace PelreLin.Example
         {
             var scroll = owner.GetComponent<LoopVerticalScrollRect>() ?? owner.gameObject.AddComponent<LoopVerticalScrollRect>();
             if (scroll.prefab != null) return;
-            string key = cells.ContainsKey(owner.GetType().Name) ? owner.GetType().Name : owner.gameObject.name;
+            string key = cells.ContainsKey(owner.gameObject.name) ? owner.gameObject.name : owner.GetType().Name;
             ((RectTransform)scroll.transform).sizeDelta = new Vector2(400, 1000);
             scroll.content = (RectTransform)new GameObject("Content").transform;
             scroll.content.SetParent(scroll.transform);

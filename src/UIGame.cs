@@ -67,12 +67,13 @@ namespace PelreLin
         }
 
         /// <summary>
-        /// Leaves the round: GameManager.OnDisconnectedFromPhoton loads the home scene, and
-        /// NetworkManagerCustom connects again there.
+        /// Leaves the round: play stops (GameState.None), GameManager.OnDisconnectedFromPhoton loads
+        /// the home scene, and NetworkManagerCustom connects again there.
         /// </summary>
         public void Disconnect()
         {
             GameManager.GetInstance().bDisconnectSceneChange = true;
+            GameManager.GetInstance().gameState = GameManager.GameState.None;
 
             if (PhotonNetwork.connected)
                 PhotonNetwork.Disconnect();

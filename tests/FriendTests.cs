@@ -156,6 +156,7 @@ namespace PelreLin.Tests
             Game.Do("press UIMain BTNStartMode2");
             Game.Do("wait 2");
             Assert.Equal("R1", PhotonNetwork.room.Name);
+            Game.Do("press InviteList ListStart");
         }
 
         [Fact]

@@ -14,12 +14,17 @@ namespace PelreLin.Tests
     public static class Game
     {
         public static string State = Path.Combine(Path.GetTempPath(), "pelrelin-test-" + Environment.ProcessId + ".json");
+        // Each account's device keeps its saved settings here.
+        public static string Devices = Path.Combine(Path.GetTempPath(), "pelrelin-test-" + Environment.ProcessId);
 
         /// <summary>A fresh server (unless kept), then the start as the README gives it.</summary>
         public static void Start(string account = "player1", bool keepState = false, string config = null)
         {
             if (!keepState) File.Delete(State);
+            if (!keepState && Directory.Exists(Devices)) Directory.Delete(Devices, true);
+            Directory.CreateDirectory(Devices);
             Environment.SetEnvironmentVariable("PELRELIN_SERVER_STATE", State);
+            Environment.SetEnvironmentVariable("PELRELIN_PREFS", Path.Combine(Devices, account + ".json"));
             Environment.SetEnvironmentVariable("PELRELIN_ACCOUNT", account);
             Environment.SetEnvironmentVariable("PELRELIN_SERVER_CONFIG", config);
             Host.Reset();

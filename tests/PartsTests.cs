@@ -119,14 +119,15 @@ namespace PelreLin.Tests
         }
 
         [Fact]
-        public void ScoreListCellsNameThemselvesByRow()
+        public void ScoreListShowsEachPlayersPlaceNicknameAndScore()
         {
             Game.SignUp("scorer");
             Game.Do("press UIMain BTNStartMode2");
             Game.Do("wait 3");
             PhotonServer.PlayerJoins("Bob");
             Host.Frame();
-            Assert.Equal(new[] { "Cell0", "Cell1" }, Cells(Game.Find<ListInitScore>().GetComponent<LoopScrollRect>()));
+            Assert.Equal(new[] { "1 scorer 0", "2 Bob 0" }, Game.Find<ListInitScore>().GetComponentsInChildren<ListInfoScoreCallback>()
+                .Select(c => string.Join(" ", c.GetComponentsInChildren<Text>().Select(t => t.text))));
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace UnityEngine
             for (int n = (int)Math.Ceiling(seconds / FrameStep - 1e-4); n > 0; n--) Frame();
         }
 
-        // Forgets every object (with no callbacks), scene, resource, preference and input.
+        // Forgets every object (with no callbacks), scene, resource and input; preferences are read again from their file.
         public static void Reset()
         {
             foreach (var go in objects)
@@ -73,7 +73,7 @@ namespace UnityEngine
             invokes.Clear(); destroys.Clear(); resources.Clear(); Errors.Clear();
             suspend = 0;
             SceneManager.Clear();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Reset();
             Time.Reset();
             Input.Reset();
             Application.Reset();

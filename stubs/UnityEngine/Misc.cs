@@ -118,19 +118,44 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => released.Contains(key);
     }
 
+    // Kept per device in a file: PELRELIN_PREFS, or one named after PELRELIN_ACCOUNT in the current folder.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> data = new Dictionary<string, object>();
-        public static void SetInt(string key, int value) => data[key] = value;
-        public static void SetFloat(string key, float value) => data[key] = value;
-        public static void SetString(string key, string value) => data[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => data.ContainsKey(key);
-        public static void DeleteKey(string key) => data.Remove(key);
-        public static void DeleteAll() => data.Clear();
+        static Dictionary<string, object> data;
+        static string Path => Environment.GetEnvironmentVariable("PELRELIN_PREFS") is string p && p != "" ? p
+            : "pelrelin-prefs-" + (Environment.GetEnvironmentVariable("PELRELIN_ACCOUNT") is string a && a != "" ? a : "player1") + ".json";
+
+        static Dictionary<string, object> Data
+        {
+            get
+            {
+                if (data != null) return data;
+                data = new Dictionary<string, object>();
+                if (!File.Exists(Path)) return data;
+                foreach (KeyValuePair<string, LitJson.JsonData> v in LitJson.JsonMapper.ToObject(File.ReadAllText(Path)))
+                    data[v.Key] = v.Value.IsInt ? (int)v.Value : v.Value.IsDouble ? (double)v.Value : (object)(string)v.Value;
+                return data;
+            }
+        }
+
+        static void Set(string key, object value)
+        {
+            Data[key] = value;
+            File.WriteAllText(Path, LitJson.JsonMapper.ToJson(data));
+        }
+
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, (double)value);
+        public static void SetString(string key, string value) => Set(key, value);
+        public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out var v) && v is double f ? (float)f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static bool HasKey(string key) => Data.ContainsKey(key);
+        public static void DeleteKey(string key) => Data.Remove(key);
         public static void Save() { }
+
+        // Host only: the next read loads the file again, as a new start does.
+        internal static void Reset() => data = null;
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
