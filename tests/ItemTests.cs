@@ -45,9 +45,9 @@ namespace PelreLin.Tests
 
         static void BuyDia(int idx)
         {
-            IAPStore.AcceptPayments = true;
+            StandardPurchasingModule.AcceptPayments = true;
             try { Find<ListInfoCallbackShopTBC>(c => c.IDX == idx).BuyConsumable(); }
-            finally { IAPStore.AcceptPayments = false; }
+            finally { StandardPurchasingModule.AcceptPayments = false; }
         }
 
         static T Find<T>(Func<T, bool> which) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().First(which);

@@ -1,5 +1,7 @@
-// Stand-in for Unity IAP: the store knows the server's TBC products and declines payment unless a test sets IAPStore.AcceptPayments.
+// Stand-in for Unity IAP: the store lists the server settings' TBC products that the builder names, and
+// declines every payment unless a test sets StandardPurchasingModule.AcceptPayments.
 using System;
+using System.Collections.Generic;
 using BackEnd;
 using LitJson;
 
@@ -23,52 +25,111 @@ namespace UnityEngine.Purchasing
         public bool hasReceipt => receipt != null;
     }
 
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
     public enum PurchaseFailureReason { PaymentDeclined, ProductUnavailable }
+    public enum PurchaseProcessingResult { Complete, Pending }
 
-    public static class IAPStore
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product product) => purchasedProduct = product;
+        public Product purchasedProduct { get; }
+    }
+
+    public interface IPurchasingModule { }
+    public interface IExtensionProvider { }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(string productId);
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+    }
+
+    public class StandardPurchasingModule : IPurchasingModule
     {
         /// <summary>Set by tests only: when false (default) every purchase is declined.</summary>
         public static bool AcceptPayments;
 
-        /// <summary>The product with this id (metadata from the server settings' tbcProducts), or null.</summary>
-        public static Product WithID(string productId)
+        public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<string> ids = new List<string>();
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
+            ids.Add(id);
+            return this;
+        }
+    }
+
+    public class ProductCollection
+    {
+        internal readonly List<Product> all = new List<Product>();
+        public Product WithID(string id) => all.Find(p => p.definition.id == id);
+    }
+
+    public static class UnityPurchasing
+    {
+        /// <summary>Answers at once: OnInitialized with the products the store lists, or OnInitializeFailed when it lists none.</summary>
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var store = new Store(listener);
             foreach (JsonData p in BackendServer.List("tbcProducts"))
             {
-                if (p["productId"].ToString() != productId) continue;
-                var description = p["description"].ToString();
-                return new Product
+                string id = p["productId"].ToString(), description = p["description"].ToString();
+                if (!builder.ids.Contains(id)) continue;
+                store.products.all.Add(new Product
                 {
-                    definition = new ProductDefinition { id = productId },
+                    definition = new ProductDefinition { id = id },
                     metadata = new ProductMetadata { localizedTitle = description, localizedDescription = description, localizedPriceString = p["price"].ToString() },
-                };
+                });
             }
-            return null;
+            if (store.products.all.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+            else listener.OnInitialized(store, store);
         }
 
-        /// <summary>Answers at once: onPurchased with a receipt for Backend.TBC.ChargeTBC, or onFailed.</summary>
-        public static void InitiatePurchase(string productId, Action<Product> onPurchased, Action<Product, PurchaseFailureReason> onFailed)
+        class Store : IStoreController, IExtensionProvider
         {
-            var product = WithID(productId);
-            if (product == null)
+            readonly IStoreListener listener;
+            internal Store(IStoreListener listener) => this.listener = listener;
+            public ProductCollection products { get; } = new ProductCollection();
+
+            /// <summary>Answers at once: ProcessPurchase with a receipt for Backend.TBC.ChargeTBC, or OnPurchaseFailed.</summary>
+            public void InitiatePurchase(string productId)
             {
-                Debug.Log("IAP: unknown product " + productId);
-                onFailed?.Invoke(null, PurchaseFailureReason.ProductUnavailable);
-                return;
+                var product = products.WithID(productId);
+                if (product == null)
+                {
+                    Debug.Log("IAP: unknown product " + productId);
+                    listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
+                    return;
+                }
+                if (!StandardPurchasingModule.AcceptPayments)
+                {
+                    Debug.Log("IAP: payment declined for " + productId);
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.transactionID = Guid.NewGuid().ToString("N");
+                var receipt = new JsonData();
+                receipt["productId"] = productId;
+                receipt["transactionId"] = product.transactionID;
+                product.receipt = receipt.ToJson();
+                Debug.Log("IAP: purchased " + productId);
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
-            if (!AcceptPayments)
-            {
-                Debug.Log("IAP: payment declined for " + productId);
-                onFailed?.Invoke(product, PurchaseFailureReason.PaymentDeclined);
-                return;
-            }
-            product.transactionID = Guid.NewGuid().ToString("N");
-            var receipt = new JsonData();
-            receipt["productId"] = productId;
-            receipt["transactionId"] = product.transactionID;
-            product.receipt = receipt.ToJson();
-            Debug.Log("IAP: purchased " + productId);
-            onPurchased?.Invoke(product);
         }
     }
 }
