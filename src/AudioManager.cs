@@ -20,13 +20,7 @@ namespace PelreLin
         public static AudioManager GetInstance()
         {
             if (instance == null)
-            {
                 instance = FindObjectOfType<AudioManager>();
-                if (instance == null)
-                {
-                    instance = new GameObject("AudioManager").AddComponent<AudioManager>();
-                }
-            }
             return instance;
         }
 
@@ -39,15 +33,6 @@ namespace PelreLin
             }
             instance = this;
             DontDestroyOnLoad(gameObject);
-
-            if (musicSource == null) musicSource = gameObject.AddComponent<AudioSource>();
-            if (effectSource == null) effectSource = gameObject.AddComponent<AudioSource>();
-            if (source3D == null)
-            {
-                GameObject go = new GameObject("Audio3D");
-                go.transform.parent = transform;
-                source3D = go.AddComponent<AudioSource>();
-            }
             musicSource.loop = true;
 
             SettingMusicVolume();

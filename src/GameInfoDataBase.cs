@@ -75,7 +75,7 @@ namespace PelreLin
         }
 
         /// <summary>
-        /// data 의 useCharacter 번호와 같은 캐릭터 줄, 없으면 첫 줄
+        /// 캐릭터 첫 줄
         /// </summary>
         public JSONObject GetData_UseCharacter()
         {
@@ -83,14 +83,6 @@ namespace PelreLin
             if (rows.Count == 0)
                 return null;
 
-            JSONObject data = GetData_data();
-            string useKey = GameInfoTable.GetInstance().GetTable_Data()[2].key;
-            if (data != null && data.HasField(useKey))
-            {
-                JSONObject row = FindRow(rows, "_IdxCharacter", data[useKey]["S"].str);
-                if (row != null)
-                    return row;
-            }
             return rows[0];
         }
 

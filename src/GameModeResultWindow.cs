@@ -77,10 +77,5 @@ namespace PelreLin
             disconnectType = DisconnectType.ReGameEndVideoPlay;
             GameManager.GetInstance().localPlayer.GameMode1_Continue();
         }
-
-        public void BTNExit()
-        {
-            GameManager.GetInstance().uiGame.Disconnect();
-        }
     }
 }

@@ -31,9 +31,6 @@ namespace PelreLin
 
         public int homeSceneIndex = 1;
 
-        // 게임 씬에 들어갔었다 (거기서 끊기면 홈 씬에서 다시 접속)
-        private bool bReconnectAtHome = false;
-
         public static NetworkManagerCustom GetInstance()
         {
             return instance;
@@ -49,15 +46,6 @@ namespace PelreLin
 
             instance = this;
             DontDestroyOnLoad(gameObject);
-        }
-
-        private void Start()
-        {
-            if (instance != this)
-                return;
-
-            if (PhotonNetwork.connected == false)
-                PhotonSetting();
         }
 
         /// <summary>
@@ -92,23 +80,6 @@ namespace PelreLin
         public override void OnJoinedLobby()
         {
             SendFriendsListPhoton();
-        }
-
-        public override void OnDisconnectedFromPhoton()
-        {
-            // 홈 씬의 지역 변경은 SettingServerChange 가 다시 접속한다
-            if (bReconnectAtHome)
-                StartCoroutine(ReconnectAtHome());
-        }
-
-        private IEnumerator ReconnectAtHome()
-        {
-            bReconnectAtHome = false;
-            while (SceneManager.GetActiveScene().buildIndex != homeSceneIndex)
-                yield return null;
-
-            if (PhotonNetwork.connected == false)
-                PhotonSetting();
         }
 
         // ----------------------------------------------------------------
@@ -207,7 +178,6 @@ namespace PelreLin
             if (BackendSignUp.instance.BackendIsDevelop())
                 Debug.LogFormat("NetworkManagerCustom OnJoinedRoom {0}, mode {1}", PhotonNetwork.room.Name, playGameMode);
 
-            bReconnectAtHome = true;
             StartCoroutine(LoadGameScene());
         }
 

@@ -23,9 +23,8 @@ namespace PelreLin
         public Text label;
         public Transform trnsMy;
 
-        // 돌아볼 때 늦게 멈출 확률, 증기 경고에 미리 멈출 확률
+        // 돌아볼 때 늦게 멈출 확률
         public float lateChance = 0.2f;
-        public float steamStopChance = 0.5f;
         public float danceMin = 1.5f;
         public float danceMax = 5f;
         public float restMin = 0.5f;
@@ -40,7 +39,6 @@ namespace PelreLin
         private double nextActTime = 0;
         private bool bLate = false;
         private TeacherState lastTeacherState = TeacherState.Write;
-        private TeacherWarningState lastWarningState = TeacherWarningState.None;
 
         private void Awake()
         {
@@ -70,35 +68,12 @@ namespace PelreLin
                 (short)Random.Range(0, table.GetTable_Face().limit)
             };
 
-            // 같은 이름이 있으면 몇 번 다시 뽑는다
             var rows = TextTableAiNickName.Instance.GetRowList();
-            AI_nickName = "AI " + (teamIdx + 1);
-            for (int i = 0; i < 5 && rows.Count > 0; i++)
-            {
-                AI_nickName = rows[Random.Range(0, rows.Count)].nickname;
-                if (NickNameUsed(AI_nickName) == false)
-                    break;
-            }
+            AI_nickName = rows[Random.Range(0, rows.Count)].nickname;
 
             nextActTime = PhotonNetwork.time + Random.Range(restMin, restMax);
 
             NewPlayerAIBotStatusSetting();
-        }
-
-        private bool NickNameUsed(string nick)
-        {
-            foreach (PlayerAIBot bot in GameManager.GetInstance().AIBotPlayer.Values)
-            {
-                if (bot != null && bot != this && bot.AI_nickName == nick)
-                    return true;
-            }
-            PhotonPlayer[] players = PhotonNetwork.playerList;
-            for (int i = 0; i < players.Length; i++)
-            {
-                if (players[i].NickName == nick)
-                    return true;
-            }
-            return false;
         }
 
         /// <summary>
@@ -189,11 +164,6 @@ namespace PelreLin
                 {
                     DanceStop();
                 }
-                else if (tm.teacherState == TeacherState.TurnPerfect)
-                {
-                    // 늦었다
-                    StunHit();
-                }
                 else if (tm.teacherState == TeacherState.TurnWaiting)
                 {
                     if (lastTeacherState != TeacherState.TurnWaiting)
@@ -201,11 +171,6 @@ namespace PelreLin
 
                     if (bLate == false)
                         DanceStop();
-                }
-                else if (tm.teacherWarningState == TeacherWarningState.Steam && lastWarningState != TeacherWarningState.Steam
-                    && Random.Range(0f, 1f) < steamStopChance)
-                {
-                    DanceStop();
                 }
                 else if (now >= nextActTime)
                 {
@@ -222,7 +187,6 @@ namespace PelreLin
             }
 
             lastTeacherState = tm.teacherState;
-            lastWarningState = tm.teacherWarningState;
         }
 
         private void DanceStart()

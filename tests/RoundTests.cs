@@ -32,7 +32,6 @@ namespace PelreLin.Tests
         {
             Game.SignUp("m1");
             Backend.GameInfo.Update("character", Row("character", "inDate"), new Param().Add("_IdxCharacter", "4").Add("_IdxFace", "1"));
-            Backend.GameInfo.Update("data", Row("data", "inDate"), new Param().Add("useCharacter", "4"));
             Game.Start("m1", keepState: true);
             int gold = int.Parse(Row("data", "gold"));
             Game.Do("press UIMain BTNStartMode1");
@@ -85,7 +84,6 @@ namespace PelreLin.Tests
             foreach (var bot in Enumerable.Range(0, 3).Select(i => Resources.Load<GameObject>("AIBot" + i).GetComponent<PlayerAIBot>()))
             {
                 bot.lateChance = late;
-                bot.steamStopChance = 0;
                 bot.danceMin = bot.danceMax = 100;
             }
             Game.Do("press UIMain BTNStartMode1");
