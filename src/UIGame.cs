@@ -68,7 +68,7 @@ namespace PelreLin
 
         /// <summary>
         /// Leaves the round: play stops (GameState.None), GameManager.OnDisconnectedFromPhoton loads
-        /// the home scene, and NetworkManagerCustom connects again there.
+        /// the home scene, and UIMain connects again there.
         /// </summary>
         public void Disconnect()
         {
