@@ -19,7 +19,6 @@ namespace BackEnd
 
         public bool IsSuccess() => statusCode != null && statusCode.StartsWith("2");
         public string GetStatusCode() => statusCode;
-        public string GetErrorCode() => errorCode;
         public string GetMessage() => message;
         public string GetReturnValue() => returnValue;
         public JsonData GetReturnValuetoJSON() => JsonMapper.ToObject(string.IsNullOrEmpty(returnValue) ? "{}" : returnValue);

@@ -6,17 +6,13 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool requestServerAuthCode, requestIdToken;
+        public bool requestIdToken;
 
         public class Builder
         {
             readonly PlayGamesClientConfiguration config = new PlayGamesClientConfiguration();
 
-            public Builder RequestServerAuthCode(bool forceRefresh)
-            {
-                config.requestServerAuthCode = true;
-                return this;
-            }
+            public Builder RequestServerAuthCode(bool forceRefresh) => this;
 
             public Builder RequestIdToken()
             {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static class PhotonNetwork
@@ -21,9 +20,7 @@ public static class PhotonNetwork
     private static int masterId;
 
     public static ServerSettings PhotonServerSettings;
-    public static bool automaticallySyncScene;
     public static bool autoJoinLobby;
-    public static bool isMessageQueueRunning;
     public static int sendRate;
     public static int sendRateOnSerialize;
     public static List<FriendInfo> Friends;
@@ -47,9 +44,7 @@ public static class PhotonNetwork
         room = null;
         player = new PhotonPlayer(true, -1, "");
         PhotonServerSettings = new ServerSettings();
-        automaticallySyncScene = false;
         autoJoinLobby = true;
-        isMessageQueueRunning = true;
         sendRate = 20;
         sendRateOnSerialize = 10;
         Friends = null;
@@ -66,7 +61,6 @@ public static class PhotonNetwork
     public static PhotonPlayer masterClient => room == null ? null : PhotonPlayer.Find(masterId);
     public static bool isMasterClient => room != null && masterId == player.ID;
     public static PhotonPlayer[] playerList => room == null ? new[] { player } : room.players.ToArray();
-    public static PhotonPlayer[] otherPlayers => room == null ? new PhotonPlayer[0] : room.players.FindAll(p => !p.IsLocal).ToArray();
     public static string playerName { get => player.NickName; set => player.NickName = value; }
     public static double time => Time.time;
     public static CloudRegionCode CloudRegion => connected ? region : CloudRegionCode.none;
@@ -74,12 +68,6 @@ public static class PhotonNetwork
     public static int GetPing() => connected ? PhotonPingManager.regionPing[(int)region] : 0;
 
     // ---- connection ----
-
-    public static bool ConnectUsingSettings(string gameVersion)
-    {
-        var s = PhotonServerSettings;
-        return Connect(s.HostType == ServerSettings.HostingOption.PhotonCloud ? s.PreferredRegion : CloudRegionCode.none);
-    }
 
     public static bool ConnectToRegion(CloudRegionCode region, string gameVersion) => Connect(region);
 
@@ -97,13 +85,6 @@ public static class PhotonNetwork
         Later(() =>
         {
             if (state != ClientState.ConnectingToMasterserver) return;
-            if (PhotonServer.Unreachable)
-            {
-                state = ClientState.Disconnected;
-                Send("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
-                Send("OnDisconnectedFromPhoton");
-                return;
-            }
             connected = true;
             region = code;
             ToMaster();
@@ -130,16 +111,15 @@ public static class PhotonNetwork
     {
         if (!connected && state != ClientState.ConnectingToMasterserver) return;
         state = ClientState.Disconnecting;
-        Later(() => { if (state == ClientState.Disconnecting) Dropped(null); });
+        Later(() => { if (state == ClientState.Disconnecting) Dropped(); });
     }
 
-    internal static void Dropped(DisconnectCause? cause)
+    private static void Dropped()
     {
         LeaveServerRoom();
         connected = false;
         insideLobby = false;
         state = ClientState.Disconnected;
-        if (cause != null) Send("OnConnectionFail", cause.Value);
         Send("OnDisconnectedFromPhoton");
     }
 
@@ -156,58 +136,28 @@ public static class PhotonNetwork
 
     public static RoomInfo[] GetRoomList() => connected ? PhotonServer.VisibleRooms() : new RoomInfo[0];
 
-    public static bool CreateRoom(string roomName) => CreateRoom(roomName, null, null);
-
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
         Operation("CreateRoom", () =>
         {
             if (roomName != null && PhotonServer.Find(roomName) != null)
                 Fail("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist.");
-            else Enter(PhotonServer.Create(roomName ?? Guid.NewGuid().ToString(), roomOptions), true);
+            else Enter(PhotonServer.Create(roomName ?? Guid.NewGuid().ToString(), roomOptions));
         });
 
     public static bool JoinRoom(string roomName) =>
         Operation("JoinRoom", () =>
         {
             var r = PhotonServer.Find(roomName);
-            if (!JoinError(r, "OnPhotonJoinRoomFailed")) Enter(r, false);
+            if (!JoinError(r, "OnPhotonJoinRoomFailed")) Enter(r);
         });
-
-    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
-        Operation("JoinOrCreateRoom", () =>
-        {
-            var r = PhotonServer.Find(roomName);
-            if (r == null) Enter(PhotonServer.Create(roomName, roomOptions), true);
-            else if (!JoinError(r, "OnPhotonJoinRoomFailed")) Enter(r, false);
-        });
-
-    public static bool JoinRandomRoom() => JoinRandomRoom(null, 0);
 
     public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, int expectedMaxPlayers) =>
         Operation("JoinRandomRoom", () =>
         {
             var r = PhotonServer.FindRandom(expectedCustomRoomProperties, expectedMaxPlayers);
             if (r == null) Fail("OnPhotonRandomJoinFailed", 32760, "No match found");
-            else Enter(r, false);
+            else Enter(r);
         });
-
-    public static bool LeaveRoom()
-    {
-        if (!inRoom)
-        {
-            Debug.LogWarning("LeaveRoom() failed: not in a room. State: " + state);
-            return false;
-        }
-        state = ClientState.Leaving;
-        Later(() =>
-        {
-            if (state != ClientState.Leaving) return;
-            LeaveServerRoom();
-            Send("OnLeftRoom");
-            ToMaster();
-        });
-        return true;
-    }
 
     public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
     {
@@ -250,14 +200,13 @@ public static class PhotonNetwork
         Send(callback, (object)new object[] { code, message });
     }
 
-    private static void Enter(Room r, bool created)
+    private static void Enter(Room r)
     {
         insideLobby = false;
         r.AddPlayer(player);
         room = r;
         masterId = player.ID;
         state = ClientState.Joined;
-        if (created) Send("OnCreatedRoom");
         Send("OnJoinedRoom");
     }
 
@@ -296,9 +245,6 @@ public static class PhotonNetwork
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group) =>
         Spawn(prefabName, position, rotation, null, player.ID);
-
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data) =>
-        Spawn(prefabName, position, rotation, data, player.ID);
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
     {
@@ -360,10 +306,6 @@ public static class PhotonNetwork
         UnityEngine.Object.Destroy(targetGo);
     }
 
-    public static void LoadLevel(int levelNumber) => SceneManager.LoadScene(levelNumber);
-
-    public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
-
     // ---- message queue and callbacks ----
 
     internal static void Later(Action action)
@@ -381,7 +323,7 @@ public static class PhotonNetwork
 
     internal static void Pump()
     {
-        for (int n = queue.Count; n > 0 && queue.Count > 0 && isMessageQueueRunning; n--)
+        for (int n = queue.Count; n > 0 && queue.Count > 0; n--)
             queue.Dequeue()();
     }
 

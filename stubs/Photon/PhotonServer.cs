@@ -1,5 +1,5 @@
 // Stand-in for the Photon cloud behind PhotonNetwork: the rooms and friends of other devices, kept in this process.
-// Host-only (example, tests): AddRoom, SetFriendOnline/Offline, PlayerJoins/Leaves, DropConnection, Unreachable, Reset.
+// Host-only (example, tests): AddRoom, SetFriendOnline, PlayerJoins.
 // Settings read on first use: PELRELIN_PHOTON_ROOMS ("name:players/max[:key=value,...];...") and
 // PELRELIN_PHOTON_FRIENDS ("Bob@RoomA;Carol": online in a room, online in none).
 using System;
@@ -13,23 +13,13 @@ public static class PhotonServer
     private static readonly Dictionary<string, string> friends = new Dictionary<string, string>();
     private static bool loaded;
 
-    // When set, connecting fails with OnFailedToConnectToPhoton.
-    public static bool Unreachable;
-
     static PhotonServer() { Host.OnReset += Clear; }
-
-    public static void Reset()
-    {
-        PhotonNetwork.ResetClient();
-        Clear();
-    }
 
     private static void Clear()
     {
         rooms.Clear();
         friends.Clear();
         loaded = false;
-        Unreachable = false;
     }
 
     // A room that another device holds, with playerCount players of its own.
@@ -57,12 +47,6 @@ public static class PhotonServer
         friends[nickname] = roomName;
     }
 
-    public static void SetFriendOffline(string nickname)
-    {
-        Load();
-        friends.Remove(nickname);
-    }
-
     // A player of another device enters the room this client is in; null when not in a room.
     public static PhotonPlayer PlayerJoins(string nickname)
     {
@@ -71,24 +55,6 @@ public static class PhotonServer
         var p = r.AddPlayer(new PhotonPlayer(false, 0, nickname));
         PhotonNetwork.Post("OnPhotonPlayerConnected", p);
         return p;
-    }
-
-    public static bool PlayerLeaves(string nickname)
-    {
-        var r = PhotonNetwork.room;
-        var p = r == null ? null : r.players.Find(x => !x.IsLocal && x.NickName == nickname);
-        if (p == null) return false;
-        bool wasMaster = p.IsMasterClient;
-        r.players.Remove(p);
-        PhotonNetwork.Post("OnPhotonPlayerDisconnected", p);
-        if (wasMaster) PhotonNetwork.Later(() => PhotonNetwork.SwitchMaster(PhotonNetwork.player));
-        return true;
-    }
-
-    // The connection is lost: OnConnectionFail then OnDisconnectedFromPhoton on the next frame.
-    public static void DropConnection()
-    {
-        if (PhotonNetwork.connected) PhotonNetwork.Later(() => { if (PhotonNetwork.connected) PhotonNetwork.Dropped(DisconnectCause.DisconnectByServerTimeout); });
     }
 
     internal static Room Find(string name)

@@ -13,8 +13,6 @@ public enum ClientState
     Disconnecting, Disconnected, ConnectedToMaster
 }
 
-public enum DisconnectCause { ExceptionOnConnect, Exception, DisconnectByServerTimeout, DisconnectByClientTimeout }
-
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
@@ -44,13 +42,9 @@ public class RoomInfo
     public string Name => nameField;
     public string name => nameField;
     public int PlayerCount => players.Count;
-    public int playerCount => players.Count;
     public int MaxPlayers => maxPlayersField;
-    public int maxPlayers => maxPlayersField;
     public bool IsOpen => openField;
-    public bool open => openField;
     public bool IsVisible => visibleField;
-    public bool visible => visibleField;
     public Hashtable CustomProperties { get; } = new Hashtable();
     public Hashtable customProperties => CustomProperties;
 
@@ -78,23 +72,13 @@ public class Room : RoomInfo
         openField = options.IsOpen;
         visibleField = options.IsVisible;
         CustomProperties.MergeChecked(options.CustomRoomProperties, null);
-        PropertiesListedInLobby = options.CustomRoomPropertiesForLobby ?? new string[0];
     }
 
     public new bool IsOpen { get => openField; set => openField = value; }
-    public new bool open { get => openField; set => openField = value; }
     public new bool IsVisible { get => visibleField; set => visibleField = value; }
-    public new bool visible { get => visibleField; set => visibleField = value; }
-    public string[] PropertiesListedInLobby { get; private set; }
-    public string[] propertiesListedInLobby => PropertiesListedInLobby;
 
     public bool SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
-    {
-        if (!CustomProperties.MergeChecked(propertiesToSet, expectedValues)) return false;
-        if (propertiesToSet != null && PhotonNetwork.room == this)
-            PhotonNetwork.Post("OnPhotonCustomRoomPropertiesChanged", propertiesToSet.Clone());
-        return true;
-    }
+        => CustomProperties.MergeChecked(propertiesToSet, expectedValues);
 }
 
 public class PhotonPlayer
@@ -110,12 +94,9 @@ public class PhotonPlayer
 
     public int ID { get; internal set; }
     public bool IsLocal { get; private set; }
-    public bool isLocal => IsLocal;
     public string NickName { get => nickName; set => nickName = value ?? ""; }
     public string name { get => NickName; set => NickName = value; }
     public string UserId => nickName;
-    public bool IsMasterClient => PhotonNetwork.masterClient == this;
-    public bool isMasterClient => IsMasterClient;
     public Hashtable CustomProperties { get; } = new Hashtable();
     public Hashtable customProperties => CustomProperties;
 
@@ -153,7 +134,6 @@ public class PhotonPlayer
 public class FriendInfo
 {
     public string UserId { get; internal set; }
-    public string Name => UserId;
     public bool IsOnline { get; internal set; }
     public string Room { get; internal set; }
     public bool IsInRoom => IsOnline && !string.IsNullOrEmpty(Room);
@@ -168,27 +148,19 @@ public struct PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
     public readonly PhotonView photonView;
-    public readonly double timestamp;
 
-    public PhotonMessageInfo(PhotonPlayer player, double time, PhotonView view)
+    public PhotonMessageInfo(PhotonPlayer player, PhotonView view)
     {
         sender = player;
-        timestamp = time;
         photonView = view;
     }
 }
 
 public class PhotonStream
 {
-    private readonly Queue<object> data = new Queue<object>();
-
     public PhotonStream(bool write) => isWriting = write;
 
     public bool isWriting { get; private set; }
-    public bool isReading => !isWriting;
-    public int Count => data.Count;
-    public void SendNext(object obj) => data.Enqueue(obj);
-    public object ReceiveNext() => data.Dequeue();
 }
 
 public class ServerSettings

@@ -8,11 +8,8 @@ public class PhotonView : UnityEngine.MonoBehaviour
     public object[] instantiationData;
 
     public int viewID { get => viewIdField; set => viewIdField = value; }
-    public int CreatorActorNr => viewIdField / PhotonNetwork.MAX_VIEW_IDS;
-    public bool isSceneView => CreatorActorNr == 0;
     public PhotonPlayer owner => PhotonPlayer.Find(ownerId);
     public bool isMine => ownerId == PhotonNetwork.player.ID || (ownerId == 0 && PhotonNetwork.isMasterClient);
-    public bool IsMine => isMine;
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
@@ -53,7 +50,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
             {
                 var t = ps[i].ParameterType;
                 if (i < args.Length) call[i] = args[i];
-                else if (t == typeof(PhotonMessageInfo)) call[i] = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, this);
+                else if (t == typeof(PhotonMessageInfo)) call[i] = new PhotonMessageInfo(PhotonNetwork.player, this);
                 else if (t.IsValueType) call[i] = System.Activator.CreateInstance(t);
             }
             PhotonNetwork.Call(m, mb, call);
@@ -77,19 +74,14 @@ namespace Photon
         public virtual void OnConnectedToMaster() { }
         public virtual void OnJoinedLobby() { }
         public virtual void OnReceivedRoomListUpdate() { }
-        public virtual void OnCreatedRoom() { }
         public virtual void OnJoinedRoom() { }
-        public virtual void OnLeftRoom() { }
         public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
         public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
         public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
         public virtual void OnDisconnectedFromPhoton() { }
-        public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
-        public virtual void OnConnectionFail(DisconnectCause cause) { }
         public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
         public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
         public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient) { }
-        public virtual void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged) { }
         public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps) { }
         public virtual void OnUpdatedFriendList() { }
     }

@@ -14,51 +14,37 @@ public class JSONObject
     // A string's unescaped text; a number's own source text.
     public string str;
     public float n;
-    public long i;
     public bool b;
 
     public JSONObject() { }
     public JSONObject(Type t) { type = t; }
 
-    public bool IsNull => type == Type.NULL;
-    public bool IsString => type == Type.STRING;
-    public bool IsNumber => type == Type.NUMBER;
-    public bool IsObject => type == Type.OBJECT;
     public bool IsArray => type == Type.ARRAY;
 
     // List items or object fields.
     public int Count => list.Count;
 
-    public static JSONObject Create() => new JSONObject();
-    public static JSONObject Create(Type t) => new JSONObject(t);
     public static JSONObject Create(string text) => Create(text, -2, false, false);
 
-    // maxDepth < 0: no limit. Deeper containers are kept as their raw text when storeExcessLevels,
-    // else left null. Bad text throws when strict, else gives a null-typed object.
+    // Bad text gives a null-typed object.
     public static JSONObject Create(string text, int maxDepth, bool storeExcessLevels, bool strict)
     {
-        var p = new Parser { s = text ?? "", maxDepth = maxDepth, storeExcess = storeExcessLevels };
+        var p = new Parser { s = text ?? "" };
         try
         {
             p.Ws();
-            var o = p.Value(0);
+            var o = p.Value();
             p.Ws();
             if (p.pos != p.s.Length) throw p.Error("trailing text");
             return o;
         }
         catch (FormatException)
         {
-            if (strict) throw;
             return new JSONObject();
         }
     }
 
-    static JSONObject StringObject(string value)
-    {
-        var o = new JSONObject(Type.STRING) { str = value, n = ParseFloat(value) };
-        o.i = long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l) ? l : (long)o.n;
-        return o;
-    }
+    static JSONObject StringObject(string value) => new JSONObject(Type.STRING) { str = value, n = ParseFloat(value) };
 
     public JSONObject this[int index] => index >= 0 && index < list.Count ? list[index] : null;
 
@@ -70,30 +56,9 @@ public class JSONObject
             int k = keys.IndexOf(key);
             return k < 0 ? null : list[k];
         }
-        set
-        {
-            int k = type == Type.OBJECT ? keys.IndexOf(key) : -1;
-            if (k < 0) AddField(key, value);
-            else list[k] = value;
-        }
     }
 
     public bool HasField(string name) => type == Type.OBJECT && keys.Contains(name);
-
-    public void Add(JSONObject item)
-    {
-        if (type != Type.ARRAY) { Clear(); type = Type.ARRAY; }
-        list.Add(item);
-    }
-
-    public void AddField(string name, JSONObject value)
-    {
-        if (type != Type.OBJECT) { Clear(); type = Type.OBJECT; }
-        keys.Add(name);
-        list.Add(value);
-    }
-
-    public void AddField(string name, string value) => AddField(name, StringObject(value));
 
     public void Clear()
     {
@@ -101,7 +66,6 @@ public class JSONObject
         keys.Clear();
         str = null;
         n = 0;
-        i = 0;
         b = false;
         if (type != Type.OBJECT && type != Type.ARRAY) type = Type.NULL;
     }
@@ -168,8 +132,7 @@ public class JSONObject
     class Parser
     {
         public string s;
-        public int pos, maxDepth;
-        public bool storeExcess;
+        public int pos;
 
         public FormatException Error(string what) => new FormatException("JSON: " + what + " at " + pos);
 
@@ -186,19 +149,12 @@ public class JSONObject
             pos++;
         }
 
-        public JSONObject Value(int depth)
+        public JSONObject Value()
         {
-            char c = Peek();
-            if ((c == '{' || c == '[') && maxDepth >= 0 && depth > maxDepth)
+            switch (Peek())
             {
-                int start = pos;
-                Skip(depth);
-                return storeExcess ? StringObject(s.Substring(start, pos - start)) : null;
-            }
-            switch (c)
-            {
-                case '{': return Obj(depth);
-                case '[': return Arr(depth);
+                case '{': return Obj();
+                case '[': return Arr();
                 case '"': return StringObject(Str());
                 case 't': Word("true"); return new JSONObject(Type.BOOL) { b = true };
                 case 'f': Word("false"); return new JSONObject(Type.BOOL);
@@ -207,15 +163,7 @@ public class JSONObject
             }
         }
 
-        void Skip(int depth)
-        {
-            var saved = maxDepth;
-            maxDepth = -1;
-            Value(depth);
-            maxDepth = saved;
-        }
-
-        JSONObject Obj(int depth)
+        JSONObject Obj()
         {
             var o = new JSONObject(Type.OBJECT);
             pos++;
@@ -229,7 +177,7 @@ public class JSONObject
                 Expect(':');
                 Ws();
                 o.keys.Add(key);
-                o.list.Add(Value(depth + 1));
+                o.list.Add(Value());
                 Ws();
                 if (Peek() == ',') { pos++; continue; }
                 Expect('}');
@@ -237,7 +185,7 @@ public class JSONObject
             }
         }
 
-        JSONObject Arr(int depth)
+        JSONObject Arr()
         {
             var o = new JSONObject(Type.ARRAY);
             pos++;
@@ -246,7 +194,7 @@ public class JSONObject
             while (true)
             {
                 Ws();
-                o.list.Add(Value(depth + 1));
+                o.list.Add(Value());
                 Ws();
                 if (Peek() == ',') { pos++; continue; }
                 Expect(']');
@@ -297,9 +245,7 @@ public class JSONObject
             string text = s.Substring(start, pos - start);
             if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
                 throw Error("bad value");
-            var o = new JSONObject(Type.NUMBER) { str = text, n = (float)d };
-            o.i = long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l) ? l : (long)d;
-            return o;
+            return new JSONObject(Type.NUMBER) { str = text, n = (float)d };
         }
     }
 }

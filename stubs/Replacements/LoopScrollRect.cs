@@ -10,8 +10,6 @@ namespace UnityEngine.UI
         public GameObject prefab;
         public int totalCount;
         public RectTransform content;
-        // Area that shows the cells; this object's own RectTransform when not set.
-        public RectTransform viewport;
 
         protected float threshold = 0;
         protected int directionSign = -1;
@@ -31,17 +29,9 @@ namespace UnityEngine.UI
         protected abstract Vector2 GetVector(float value);
         protected abstract bool UpdateItems(Bounds viewBounds, Bounds contentBounds);
 
-        protected RectTransform viewRect => viewport != null ? viewport : GetComponent<RectTransform>();
+        protected RectTransform viewRect => GetComponent<RectTransform>();
 
-        protected float contentSpacing
-        {
-            get
-            {
-                if (m_GridLayout != null) return GetDimension(m_GridLayout.spacing);
-                var layout = content != null ? content.GetComponent<HorizontalOrVerticalLayoutGroup>() : null;
-                return layout != null ? layout.spacing : 0;
-            }
-        }
+        protected float contentSpacing => m_GridLayout != null ? GetDimension(m_GridLayout.spacing) : 0;
 
         protected int contentConstraintCount =>
             m_GridLayout != null && m_GridLayout.constraint == GridLayoutGroup.Constraint.FixedColumnCount
@@ -106,22 +96,6 @@ namespace UnityEngine.UI
             itemTypeStart = itemTypeEnd = offset - offset % n;
             scroll = 0;
             Sync();
-        }
-
-        public void RefreshCells()
-        {
-            for (int k = 0; k < cells.Count; k++)
-                cells[k].gameObject.SendMessage("ScrollCellIndex", itemTypeStart + k);
-            contentSize = 0;
-            for (int r = 0, first = 0; r < rowCounts.Count; first += rowCounts[r], r++)
-                contentSize += rowSizes[r] = Measure(cells[first]);
-        }
-
-        public void ClearCells()
-        {
-            RemoveAll();
-            totalCount = 0;
-            itemTypeStart = itemTypeEnd = 0;
         }
 
         protected float NewItemAtStart()

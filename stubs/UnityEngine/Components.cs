@@ -1,14 +1,13 @@
 // Stand-in for the Unity engine: assets, render/physics/audio holders and the Animator.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
     public class Sprite : Object { public Rect rect; }
     public class Avatar : Object { }
     public class RuntimeAnimatorController : Object { }
-    public class AudioClip : Object { public float length; }
+    public class AudioClip : Object { }
 
     public class Material : Object
     {
@@ -22,7 +21,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
         public override string ToString() => text;
     }
 
@@ -33,12 +31,10 @@ namespace UnityEngine
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class LineRenderer : Renderer
     {
         [SerializeField] Vector3[] points = new Vector3[2];
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
         public Vector3 GetPosition(int index) => points[index];
     }
@@ -46,12 +42,11 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity;
-        public bool isKinematic;
     }
 
     public class Collider : Component
     {
-        public bool enabled = true, isTrigger;
+        public bool enabled = true;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
@@ -102,22 +97,17 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        bool playing;
-        public Color startColor = Color.white;
-        public bool isPlaying => playing;
-        public void Play(bool withChildren = true) => playing = true;
-        public void Stop(bool withChildren = true) => playing = false;
+        public void Play(bool withChildren = true) { }
+        public void Stop(bool withChildren = true) { }
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, spatialBlend;
-        public bool loop, mute, playOnAwake = true;
-        double started = -1;
-        public bool isPlaying => started >= 0 && clip != null && (loop || Time.now - started < clip.length);
-        public void Play() => started = Time.now;
-        public void Stop() => started = -1;
+        public float volume = 1f, pitch = 1f;
+        public bool loop;
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 
@@ -132,27 +122,22 @@ namespace UnityEngine
         }
         public float normalizedTime { get; }
         public float length { get; }
-        public int fullPathHash => Animator.StringToHash("Base Layer." + name);
-        public int shortNameHash => Animator.StringToHash(name ?? "");
         public bool IsName(string name) => this.name != null && (name == this.name || name == "Base Layer." + this.name);
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     // A played state runs for stateLength seconds, then the animator goes back to defaultState,
-    // which is also its next state. Behaviours hear each enter/exit and, every frame, update/move.
+    // which is also its next state. Behaviours hear each enter/exit and, every frame, move.
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public Avatar avatar;
-        public bool applyRootMotion;
-        public float speed = 1f;
         public string defaultState = "idle";
         public float stateLength = 1f;
 
@@ -177,10 +162,7 @@ namespace UnityEngine
         public bool GetBool(string name) => Get<bool>(StringToHash(name));
         public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
         public float GetFloat(string name) => Get<float>(StringToHash(name));
-        public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-        public int GetInteger(string name) => Get<int>(StringToHash(name));
         public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
-        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
         public void SetLayerWeight(int layerIndex, float weight) { }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -189,16 +171,10 @@ namespace UnityEngine
             if (next != state) ChangeState(next);
             if (!float.IsNegativeInfinity(normalizedTime)) time = normalizedTime;
         }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-            => Play(stateName, layer, normalizedTimeOffset);
 
         AnimatorStateInfo Info(string name, float t) => new AnimatorStateInfo(name, t, stateLength);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(Current, time);
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => Info(defaultState, 0);
-        public bool IsInTransition(int layerIndex) => false;
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => (T)behaviours.Find(b => b is T);
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => behaviours.FindAll(b => b is T).ConvertAll(b => (T)b).ToArray();
 
         // Host only: the behaviour Unity would take from the controller.
         public void AddBehaviour(StateMachineBehaviour behaviour)
@@ -225,10 +201,9 @@ namespace UnityEngine
                 var first = Info(Current, time);
                 Notify(b => b.OnStateEnter(this, first, 0));
             }
-            time += dt * speed / (stateLength > 0 ? stateLength : 1f);
+            time += dt / (stateLength > 0 ? stateLength : 1f);
             if (state != null && time >= 1) { ChangeState(null); return; }
             var info = Info(Current, time);
-            Notify(b => b.OnStateUpdate(this, info, 0));
             Notify(b => b.OnStateMove(this, info, 0));
         }
 

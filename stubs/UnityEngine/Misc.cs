@@ -12,40 +12,30 @@ namespace UnityEngine
         static string Text(object message) => message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture);
         static string Format(string format, object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
         public static void Log(object message) => Console.WriteLine(Text(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(Format(format, args));
         public static void LogWarning(object message) => Log(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogFormat(format, args);
         public static void LogError(object message) => Log(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogFormat(format, args);
         public static void LogException(Exception exception) => Console.WriteLine(exception);
     }
 
     public static class Time
     {
-        internal static double now, unscaled;
+        internal static double now;
         public static float time => (float)now;
         public static float deltaTime { get; private set; }
-        public static float unscaledTime => (float)unscaled;
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => (float)unscaled;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)
         {
             frameCount++;
-            unscaledDeltaTime = step;
-            unscaled += step;
-            deltaTime = step * timeScale;
+            deltaTime = step;
             now += deltaTime;
         }
 
         internal static void Reset()
         {
-            now = unscaled = 0;
-            deltaTime = unscaledDeltaTime = 0;
-            timeScale = 1f;
+            now = 0;
+            deltaTime = 0;
             frameCount = 0;
         }
     }
@@ -54,8 +44,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId, tapCount;
-        public Vector2 position, deltaPosition;
+        public Vector2 position;
         public TouchPhase phase;
     }
 
@@ -72,7 +61,7 @@ namespace UnityEngine
         static Vector2 at, lastAt;
         static Touch touch;
         static int count;
-        static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
 
         // Host only: Began on the first frame down, Stationary (Moved if the position changed) while
         // held, Ended on the frame it is lifted, then no touch.
@@ -89,11 +78,9 @@ namespace UnityEngine
         {
             count = down || wasDown ? 1 : 0;
             var phase = down ? (wasDown ? (at == lastAt ? TouchPhase.Stationary : TouchPhase.Moved) : TouchPhase.Began) : TouchPhase.Ended;
-            touch = new Touch { fingerId = 0, tapCount = 1, position = at, deltaPosition = wasDown ? at - lastAt : Vector2.zero, phase = phase };
+            touch = new Touch { position = at, phase = phase };
             wasDown = down;
             lastAt = at;
-            released.Clear();
-            released.UnionWith(keys);
             keys.Clear();
             keys.UnionWith(pressed);
             pressed.Clear();
@@ -104,7 +91,7 @@ namespace UnityEngine
             down = wasDown = false;
             at = lastAt = Vector2.zero;
             count = 0;
-            pressed.Clear(); keys.Clear(); released.Clear();
+            pressed.Clear(); keys.Clear();
         }
 
         public static int touchCount => count;
@@ -114,8 +101,6 @@ namespace UnityEngine
             return touch;
         }
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => released.Contains(key);
     }
 
     public static class PlayerPrefs
@@ -127,13 +112,9 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => data.ContainsKey(key);
-        public static void DeleteKey(string key) => data.Remove(key);
         public static void DeleteAll() => data.Clear();
         public static void Save() { }
     }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 
     public enum SystemLanguage
     {
@@ -150,8 +131,6 @@ namespace UnityEngine
         public static string identifier => "com.pelrelin.dance";
         public static SystemLanguage systemLanguage
             => Enum.TryParse(Env("PELRELIN_SYSTEM_LANGUAGE"), true, out SystemLanguage l) && Enum.IsDefined(typeof(SystemLanguage), l) ? l : SystemLanguage.English;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
         // Host only: set once Quit was called.
@@ -231,7 +210,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
@@ -239,13 +217,6 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName) { }
         public AddComponentMenu(string menuName, int order) { }
-    }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        internal readonly Type m_Type0, m_Type1;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }
 
@@ -284,12 +255,7 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.Serialization
 {
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-        public string oldName { get; }
-    }
+    public sealed class FormerlySerializedAsAttribute : Attribute { }
 }
 
 namespace UnityEngine.Networking

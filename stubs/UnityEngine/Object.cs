@@ -18,7 +18,6 @@ namespace UnityEngine
             set { if (!(this is Component c)) m_Name = value; else if (c.go != null) c.go.m_Name = value; }
         }
 
-        public int GetInstanceID() => id;
         public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o is null && destroyed);
         public override int GetHashCode() => id;
@@ -85,8 +84,6 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
@@ -135,9 +132,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { r.m_Type0, r.m_Type1 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
@@ -187,10 +181,7 @@ namespace UnityEngine
             foreach (var ch in t.children) Collect(ch, inactive, list);
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value)
         {
             bool found = false;
             foreach (var c in comps.ToArray())
@@ -201,7 +192,7 @@ namespace UnityEngine
                 found = true;
                 Host.Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
             }
-            if (!found && options == SendMessageOptions.RequireReceiver)
+            if (!found)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
@@ -230,10 +221,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName) => go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -265,8 +252,6 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public void StopCoroutine(IEnumerator routine) => Host.coroutines.FindAll(c => c.owner == this && c.root == routine).ForEach(c => c.Stop());
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
         public void StopAllCoroutines() => Host.coroutines.FindAll(c => ReferenceEquals(c.owner, this)).ForEach(c => c.Stop());
 
         public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0f);
@@ -274,8 +259,6 @@ namespace UnityEngine
             => Host.invokes.Add(new Host.Invocation { owner = this, name = methodName, time = Time.now + time, rate = repeatRate });
         public void CancelInvoke() => Host.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
         public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.name == methodName);
-        public bool IsInvoking() => Host.invokes.Exists(i => ReferenceEquals(i.owner, this));
-        public bool IsInvoking(string methodName) => Host.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.name == methodName);
     }
 
     public class ScriptableObject : Object
@@ -301,7 +284,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => lpos; set => lpos = value; }
         public Quaternion localRotation { get => lrot; set => lrot = value; }
         public Vector3 localScale { get => lscale; set => lscale = value; }
-        public Vector3 localEulerAngles { get => lrot.eulerAngles; set => lrot = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { set => lrot = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parentT == null ? lpos : parentT.TransformPoint(lpos);
@@ -358,7 +341,6 @@ namespace UnityEngine
             if (was != go.activeInHierarchy) Host.SyncTree(go);
         }
 
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;

@@ -1,21 +1,14 @@
 // Stand-in for the Unity engine: scenes that the host registers by build index and builds when loaded.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         internal Scene(int buildIndex, string name) { this.buildIndex = buildIndex; this.name = name; }
         public int buildIndex { get; }
         public string name { get; }
-        public bool isLoaded => buildIndex >= 0;
-        public bool IsValid() => buildIndex >= 0;
-        public GameObject[] GetRootGameObjects()
-            => Host.objects.FindAll(g => !g.destroyed && !g.asset && !g.ddol && g.transform.parentT == null).ToArray();
     }
 
     public static class SceneManager
@@ -25,24 +18,13 @@ namespace UnityEngine.SceneManagement
         static int pending = -1;
         static AsyncOperation pendingOp;
 
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
         // Host only: build makes the scene's objects; their Awake/OnEnable run after it returns.
         public static void RegisterScene(int buildIndex, string name, Action build) => scenes[buildIndex] = (name, build);
 
         public static Scene GetActiveScene() => active;
-        public static int sceneCountInBuildSettings => scenes.Count;
 
         public static void LoadScene(int sceneBuildIndex) => Request(sceneBuildIndex);
-        public static void LoadScene(string sceneName) => Request(IndexOf(sceneName));
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Request(sceneBuildIndex);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Request(IndexOf(sceneName));
-
-        static int IndexOf(string name)
-        {
-            foreach (var s in scenes) if (s.Value.name == name) return s.Key;
-            return int.TryParse(name, out int i) ? i : -1;
-        }
 
         // Loading happens at the start of the next frame.
         static AsyncOperation Request(int index)
@@ -59,7 +41,6 @@ namespace UnityEngine.SceneManagement
         internal static void LoadPending()
         {
             if (pending < 0) return;
-            if (!pendingOp.allowSceneActivation) { pendingOp.progress = 0.9f; return; }
             int index = pending;
             var op = pendingOp;
             pending = -1;
@@ -76,7 +57,6 @@ namespace UnityEngine.SceneManagement
                 if (!go.destroyed && go.transform.parentT == null) Host.SyncTree(go);
             op.progress = 1f;
             op.isDone = true;
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
 
         internal static void Clear()
@@ -85,9 +65,6 @@ namespace UnityEngine.SceneManagement
             active = new Scene(-1, "");
             pending = -1;
             pendingOp = null;
-            if (sceneLoaded != null)
-                foreach (var d in sceneLoaded.GetInvocationList())
-                    if (d.Target is Object) sceneLoaded -= (UnityAction<Scene, LoadSceneMode>)d;
         }
     }
 }
