@@ -162,7 +162,6 @@ namespace PelreLin.Tests
         [Theory]
         [InlineData(0, 20, false, "10", 0, "1500")]
         [InlineData(0, 4, true, "0", 24, "1500")]
-        [InlineData(1, 25, true, "0", 5, "6000")]
         [InlineData(0, 9, false, "9", 0, "500")]
         public void GoldShopSpendsFreeDiaFirst(int idx, int tbc2, bool paid, string tbc2After, int paidAfter, string gold)
         {

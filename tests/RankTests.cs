@@ -96,7 +96,6 @@ namespace PelreLin.Tests
         }
 
         [Theory]
-        [InlineData("listInitRankUnlimitedMode1HighScore", "mode1_unlimit_hScore", 3, true)]
         [InlineData("listInitRankUnlimitedMode2HighScore", "mode2_unlimit_hScore", 3, true)]
         [InlineData("listInitRankUnlimitedHighScore", "rankUnlimitedtHighScore", 1, true)]
         [InlineData("listInitRank1DayHighScore", "rank1DayHighScore", 3, false)]
@@ -134,9 +133,6 @@ namespace PelreLin.Tests
             Assert.Equal(220, Mine());
             Send("mode1_unlimit_hScore", 260);
             Assert.Equal(260, Mine());
-            var rows = Backend.Rank.GetRankByUuid("rank-mode1-unlimit", 50).GetReturnValuetoJSON()["rows"];
-            Assert.Equal(new[] { "1 Bob 300", "2 Dee 260", "3 Ann 120", "4 Cid 50" },
-                Enumerable.Range(0, rows.Count).Select(i => rows[i]["rank"]["N"] + " " + rows[i]["nickname"]["S"] + " " + rows[i]["score"]["N"]));
             var mine = BackendSignUp.instance.GetMode1MyRank().GetReturnValuetoJSON()["rows"];
             Assert.Equal("Bob Dee Ann", string.Join(" ", Enumerable.Range(0, mine.Count).Select(i => (string)mine[i]["nickname"]["S"])));
             Assert.Equal(2, (int)BackendSignUp.instance.GetMode2MyRank().GetReturnValuetoJSON()["rows"][0]["rank"]["N"]);

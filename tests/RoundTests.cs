@@ -224,6 +224,7 @@ namespace PelreLin.Tests
             Game.Do("wait 1");
             Assert.Equal(1, Game.Scene);
             Assert.True(PhotonNetwork.insideLobby);
+            Assert.Empty(Host.Errors);
         }
 
         [Fact]

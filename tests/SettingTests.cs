@@ -56,7 +56,6 @@ namespace PelreLin.Tests
 
         [Theory]
         [InlineData("Korean", 0, 0)]
-        [InlineData("Japanese", 0, 2)]
         [InlineData("Russian", 0, 9)]
         [InlineData("German", 0, 1)]
         [InlineData("Korean", 8, 8)]

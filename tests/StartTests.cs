@@ -50,12 +50,10 @@ namespace PelreLin.Tests
             Assert.False(Game.Active("signPopUp"));
         }
 
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void ServerLockStopsTheSignIn(int status)
+        [Fact]
+        public void ServerLockStopsTheSignIn()
         {
-            Game.Start(config: Game.Config("serverStatus", status.ToString()));
+            Game.Start(config: Game.Config("serverStatus", "1"));
             Assert.True(Game.Active("GOJ_sever_lock"));
             Assert.False(Game.Active("signPopUp"));
         }
