@@ -1,5 +1,5 @@
 // The host: plays Unity's part for the game. It registers the scenes, runs frames at a fixed step
-// and reads commands from standard input, one a line, until input ends.
+// and reads commands from standard input, one a line, until input ends or the game quits.
 using System;
 using System.Collections;
 using System.Globalization;
