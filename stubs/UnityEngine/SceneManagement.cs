@@ -47,8 +47,8 @@ namespace UnityEngine.SceneManagement
             var op = pendingOp;
             pending = -1;
             pendingOp = null;
-            foreach (var go in Host.objects.ToArray())
-                if (!go.destroyed && !go.asset && !go.ddol && go.transform.parentT == null) Host.Teardown(go);
+            foreach (var go in active.GetRootGameObjects())
+                if (!go.destroyed) Host.Teardown(go);
             var (name, build) = scenes[index];
             active = new Scene(index, name);
             Host.suspend++;
