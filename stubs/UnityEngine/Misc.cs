@@ -107,8 +107,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> data;
-        static string Path => Environment.GetEnvironmentVariable("PELRELIN_PREFS") is string p && p != "" ? p
-            : "pelrelin-prefs-" + (Environment.GetEnvironmentVariable("PELRELIN_ACCOUNT") is string a && a != "" ? a : "player1") + ".json";
+        static string Path => Application.Env("PELRELIN_PREFS") ?? "pelrelin-prefs-" + (Application.Env("PELRELIN_ACCOUNT") ?? "player1") + ".json";
 
         static Dictionary<string, object> Data
         {
@@ -151,7 +150,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string Env(string name) { var v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? null : v; }
+        internal static string Env(string name) { var v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? null : v; }
         public static string version => Env("PELRELIN_APP_VERSION") ?? "1.0.0";
         public static string identifier => "com.pelrelin.dance";
         public static SystemLanguage systemLanguage
