@@ -28,7 +28,7 @@ namespace PelreLin
         }
 
         /// <summary>
-        /// Stored attendCnt "3" becomes day 2 here; negatives clamp to 0.
+        /// Stored attendCnt "3" becomes day 2 here; negatives clamp to 0, days past the table to its last day.
         /// </summary>
         public void CheckAgain()//보상창 열때마다 체크 일수 체크하고 보여주고 받았던 보상 체크
         {
@@ -42,9 +42,9 @@ namespace PelreLin
             {
                 SetData(0, false);
             }
-            else if (nextDay > attendance.Length)
+            else if (nextDay >= attendance.Length)
             {
-                SetData(attendance.Length, false);
+                SetData(attendance.Length - 1, false);
             }
             else
             {

@@ -110,7 +110,7 @@ namespace PelreLin
         public int GetLanguageNumber()
         {
             int activeLanguage = PlayerPrefs.GetInt("activeLanguage");
-            if (activeLanguage == 0)
+            if (PlayerPrefs.HasKey("activeLanguage") == false)
             {
                 SystemLanguage systemLanguage = Application.systemLanguage;
                 switch (systemLanguage)
@@ -1003,6 +1003,8 @@ namespace PelreLin
                     
                     if (BackendIsDevelop())
                         Debug.LogFormat("GameInfo.GetPublicContentsByGamerIndate bro {0}", bro);
+                    if (bro.IsSuccess() == false)
+                        return null;
 
                     json = JSONObject.Create(bro.GetReturnValuetoJSON()["rows"].ToJson(), -2, false, false);
 
@@ -1287,7 +1289,7 @@ namespace PelreLin
 
             string uuid ="null";
             string rankScore = "null";
-            for (int i = 0; i < jobj.Count; ++i)
+            for (int i = 0; jobj != null && i < jobj.Count; ++i)
             {
                 if (jobj[i]["range"]["S"].str == myScore.ToString())
                 {
@@ -1315,7 +1317,7 @@ namespace PelreLin
             }
 
             string uuid = "null";
-            for (int i = 0; i < jobj.Count; ++i)
+            for (int i = 0; jobj != null && i < jobj.Count; ++i)
             {
                 if (jobj[i]["range"]["S"].str.ToString() == myScore.ToString())
                     uuid = jobj[i]["uuid"]["S"].str;
@@ -1369,7 +1371,7 @@ namespace PelreLin
                 Debug.LogFormat("Rank_GetRankColumn : [{0}], GetRanksList jobj : {1}", rank_column , jobj);
             
             BackendReturnObject bro = null;
-            for (int i = 0; i < jobj.Count; ++i)
+            for (int i = 0; jobj != null && i < jobj.Count; ++i)
             {
                 if (jobj[i]["range"]["S"].str == rank_column)
                 {
@@ -1455,7 +1457,7 @@ namespace PelreLin
             }
 
             //2. 유저 데이터 갱신
-            if (myOldScore < newScore)
+            if (bro.IsSuccess() && myOldScore < newScore)
             {
                 Param param = new Param();
 

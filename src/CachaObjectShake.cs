@@ -49,7 +49,7 @@ namespace PelreLin
 		{
 			BackEnd.BackendReturnObject bro = Backend.Probability.GetProbabilityCardList();
 			if (BackendSignUp.instance.BackendIsDevelop()) {Debug.LogFormat("Backend.Probability.GetProbabilityCardList bro {0}", bro);}
-			JSONObject json = JSONObject.Create(bro.GetReturnValue(), -2, false, false)["rows"];
+			JSONObject json = JSONObject.Create(bro.GetReturnValue(), -2, false, false)["rows"] ?? new JSONObject();
 			return json;
 		}
 
@@ -116,6 +116,12 @@ namespace PelreLin
 
 					if (BRO.IsSuccess())
 					{
+					}
+					else
+					{
+						BTNStart.SetActive(true);
+						BTNClose.SetActive(true);
+						yield break;
 					}
 
 					BRO = BackendSignUp.instance.GetTable_character();

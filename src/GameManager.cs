@@ -808,9 +808,6 @@ namespace PelreLin
 
             // 현재 가장 사람이 적은 팀에 AI 자리 배정
             int t_index = GetInstance().GetTeamFill();
-            // The size counter is incremented for the least-filled team, which may be a different
-            // index from the slot the bot actually spawns in.
-            PhotonNetwork.room.AddSize(t_index, 1);
 
             if (BackendSignUp.instance.BackendIsDevelop())
                 Debug.Log("OnPhotonPlayerConnecte d teamIndex : " + t_index);
@@ -818,6 +815,7 @@ namespace PelreLin
             if (noPlayerTeam.Count > 0)
             {
                 short AITeamIdx = noPlayerTeam[0];
+                PhotonNetwork.room.AddSize(AITeamIdx, 1);
                 short AICharIdx = (short)UnityEngine.Random.Range(0, GameInfoTable.GetInstance().GetTable_Character().limit);
 
                 if (BackendSignUp.instance.BackendIsDevelop())
@@ -1059,20 +1057,18 @@ namespace PelreLin
         }
 
         /// <summary>
-        /// Non-master clients give back the leaver's team slot and refresh the scores.
+        /// The master gives back the leaver's team slot; every client refreshes the scores.
         /// </summary>
         public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
         {
-            if (isMaster())
-                return;
-
             if (BackendSignUp.instance.BackendIsDevelop())
             {
                 Debug.LogFormat("MaxPlayer[{0}], TotalPlayer[{1}], 플레이어가 떠났다. {2}", PhotonNetwork.room.MaxPlayers, PhotonNetwork.playerList.Length, otherPlayer.NickName);
                     Debug.Log("<color=red>OnPhotonPlayerDisconnected player : " + otherPlayer.NickName + ", c idx : " + otherPlayer.GetCharIdx() + "</color>");
             }
 
-            PhotonNetwork.room.AddSize(otherPlayer.GetTeam(), -1);
+            if (isMaster())
+                PhotonNetwork.room.AddSize(otherPlayer.GetTeam(), -1);
             GetInstance().RoomOpenSetting();
 
             InitScore();

@@ -177,10 +177,11 @@ namespace PelreLin
                 BRO = BackendSignUp.instance.GetTable_character();
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(BRO);
 
-                if (BRO.IsSuccess())
-                {
-                    StartCoroutine(BuyPriceMinus(tbc_price));
-                }
+                StartCoroutine(BuyPriceMinus(tbc_price));
+            }
+            else
+            {
+                BuyFail();
             }
         }
 
@@ -202,10 +203,11 @@ namespace PelreLin
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(BRO);
 
 
-                if (BRO.IsSuccess())
-                {
-                    StartCoroutine(BuyPriceMinus(tbc_price));
-                }
+                StartCoroutine(BuyPriceMinus(tbc_price));
+            }
+            else
+            {
+                BuyFail();
             }
         }
 
@@ -226,10 +228,11 @@ namespace PelreLin
                 BRO = BackendSignUp.instance.GetTableData(tableInfo.table_key);
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(BRO);
 
-                if (BRO.IsSuccess())
-                {
-                    StartCoroutine(BuyPriceMinus(tbc_price));
-                }
+                StartCoroutine(BuyPriceMinus(tbc_price));
+            }
+            else
+            {
+                BuyFail();
             }
         }
 
@@ -251,10 +254,11 @@ namespace PelreLin
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(BRO);
 
 
-                if (BRO.IsSuccess())
-                {
-                    StartCoroutine(BuyPriceMinus(tbc_price));
-                }
+                StartCoroutine(BuyPriceMinus(tbc_price));
+            }
+            else
+            {
+                BuyFail();
             }
         }
 
@@ -276,10 +280,11 @@ namespace PelreLin
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(BRO);
 
 
-                if (BRO.IsSuccess())
-                {
-                    StartCoroutine(BuyPriceMinus(tbc_price));
-                }
+                StartCoroutine(BuyPriceMinus(tbc_price));
+            }
+            else
+            {
+                BuyFail();
             }
         }
 
@@ -303,10 +308,11 @@ namespace PelreLin
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(BRO);
 
 
-                if (BRO.IsSuccess())
-                {
-                    StartCoroutine(BuyPriceMinus(tbc_price));
-                }
+                StartCoroutine(BuyPriceMinus(tbc_price));
+            }
+            else
+            {
+                BuyFail();
             }
         }
 
@@ -316,6 +322,13 @@ namespace PelreLin
             gameObject.SetActive(false);
             uiMain.inventoryMng.SetInventoryInit();
             uiMain.loadingWindow.SetActive(false);
+        }
+
+        void BuyFail()
+        {
+            gameObject.SetActive(false);
+            uiMain.loadingWindow.SetActive(false);
+            uiMain.notificationContentWindow.WindowText(1001);
         }
     }
 }

@@ -206,9 +206,9 @@ namespace PelreLin
 			}
 			else
 			{
-                // With no saved character, a null array is sent and the stored indices are all set
-                // to 0.
-                GetView().RPC("RPCCharacterStatusSetData", PhotonTargets.All, null);
+                // With no saved character, a null array is sent (SetData then shows the default
+                // parts) and the stored indices are all set to 0.
+                GetView().RPC("RPCCharacterStatusSetData", PhotonTargets.All, (short[])null);
                 GetView().SetCharIdx(0);
                 GetView().SetAccessorieHeadIdx(0);
                 GetView().SetAccessorieBodyIdx(0);
@@ -945,7 +945,7 @@ namespace PelreLin
 
             if (!isActive)
             {
-                if (killedBy == GameManager.GetInstance().localPlayer.gameObject)
+                if (killOwnerId == GameManager.GetInstance().localPlayer.GetView().viewID)
                 {
                     GameManager.GetInstance().uiGame.killCounter[0].text = (int.Parse(GameManager.GetInstance().uiGame.killCounter[0].text) + 1).ToString();
                     GameManager.GetInstance().uiGame.killCounter[0].GetComponent<Animator>().Play("Animation");

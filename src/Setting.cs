@@ -62,7 +62,7 @@ namespace PelreLin
             IMG_vibration.color = (PlayerPrefs.GetInt("vibration") == 1) ? CLR_alpha1 : CLR_alpha0;
             IMG_push.color = (PlayerPrefs.GetInt("push") == 1) ? CLR_alpha1 : CLR_alpha0;
 
-            BTNSettingLanguage(PlayerPrefs.GetInt("activeLanguage"));
+            BTNSettingLanguage(BackendSignUp.instance.GetLanguageNumber());
         }
 
         private void Update()

@@ -109,6 +109,28 @@ namespace PelreLin.Tests
         }
 
         [Fact]
+        public void FailedBuyEndsTheLoadingAndChargesOnlyForAnAddedItem()
+        {
+            SignUp("unlucky");
+            Give("unlucky", "tbc2", "100");
+            BackendServer.Failing.Add("Insert");
+            Dance(3).BTNSelect();
+            Game.Find<POP_InventoryItemBuy>().BTNBuyItem();
+            Game.Do("wait 1");
+            Assert.Equal("Purchase failed. Please try again.", Notice);
+            Assert.False(Game.Active("loadingWindow") || Game.Active("POP_InventoryItemBuy"));
+
+            BackendServer.Failing.Clear();
+            BackendServer.Failing.Add("GetPrivateContents");
+            Dance(3).BTNSelect();
+            Game.Find<POP_InventoryItemBuy>().BTNBuyItem();
+            Game.Do("wait 1");
+            Assert.False(Game.Active("loadingWindow"));
+            BackendServer.Failing.Clear();
+            Assert.Equal(("70", 1), (Data("tbc2"), Owned("dance", "_IdxDance", "2")));
+        }
+
+        [Fact]
         public void ClosingTheBuyPopupClearsTheChoice()
         {
             SignUp("closer");
@@ -143,6 +165,22 @@ namespace PelreLin.Tests
             Game.Do("press CachaObjectShake BTNGachaCharacter");
             Game.Do("wait 1");
             Assert.Equal((1, "500"), (Owned("character", "_IdxCharacter", "3"), Data("gold")));
+        }
+
+        [Theory]
+        [InlineData("Insert")]
+        [InlineData("GetProbabilityCardList")]
+        public void FailedCharacterGachaKeepsTheGold(string failing)
+        {
+            SignUp("gachafail", Cards("3"));
+            Give("gachafail", "gold", "2500", Cards("3"));
+            BackendServer.Failing.Add(failing);
+            Game.Do("press CachaObjectShake BTNGachaCharacter");
+            Game.Do("wait 1");
+            BackendServer.Failing.Clear();
+            Assert.Equal((0, "2500"), (Owned("character", "_IdxCharacter", "3"), Data("gold")));
+            Assert.True(Game.Active("BTNStart") && !Game.Active("result"));
+            Assert.Empty(Host.Errors);
         }
 
         [Theory]
@@ -215,6 +253,12 @@ namespace PelreLin.Tests
             SignUp("week", Day(1));
             Give("week", "attendCnt", "7", Day(2));
             Assert.Equal(("1", "1000"), (Data("attendCnt"), Data("gold")));
+
+            // A count past the table shows its last day.
+            Give("week", "attendCnt", "9", Day(2));
+            Game.Do("press AttendRewardMng BUTTON_RewardView");
+            Game.Do("wait 0.2");
+            Assert.True(Game.Active("attendRewardView") && Game.Active("OBJ_dayEffect6"));
         }
 
         [Fact]

@@ -138,6 +138,18 @@ namespace PelreLin.Tests
             Assert.Equal(2, (int)BackendSignUp.instance.GetMode2MyRank().GetReturnValuetoJSON()["rows"][0]["rank"]["N"]);
         }
 
+        [Fact]
+        public void FailedRankListEndsTheLoadingAndFindsNoRank()
+        {
+            Game.SignUp("Ann");
+            BackendServer.Failing.Add("RankList");
+            Game.Do("press RankListMng SetRankInfoStart");
+            Game.Do("wait 1");
+            Assert.False(Game.Active("loadingWindow"));
+            Assert.False(BackendSignUp.instance.GetMode2MyRank().IsSuccess());
+            Assert.Empty(Host.Errors);
+        }
+
         static int Mine() => (int)Backend.GameInfo.GetPrivateContents("rank").GetReturnValuetoJSON()["rows"][0]["mode1_unlimit_hScore"]["N"];
 
         [Fact]

@@ -75,6 +75,16 @@ namespace PelreLin.Tests
             Assert.Equal("1", Row("data", "playCount"));
         }
 
+        [Fact]
+        public void PlayerWithNoSavedCharacterWearsTheDefaultParts()
+        {
+            Game.SignUp("plain");
+            GameInfoDataBase.GetInstance().AddGameData("character", JSONObject.Create("[]"));
+            Game.Do("press UIMain BTNStartMode1");
+            Game.Do("wait 0.5");
+            Assert.Contains(Gm.localPlayer.GetComponentsInChildren<Transform>(), t => t.name == "Head_Accessories0");
+        }
+
         [Theory]
         [InlineData(1f, true)]
         [InlineData(0f, false)]
@@ -154,10 +164,14 @@ namespace PelreLin.Tests
             Assert.Equal("Waiting for players 1/4", Game.Text("TXTMode2PlayerWait"));
             Assert.Empty(Gm.AIBotPlayer);
             PhotonServer.PlayerJoins("g1");
-            PhotonServer.PlayerJoins("g2");
+            PhotonPlayer g2 = PhotonServer.PlayerJoins("g2");
             Game.Do("wait 2");
             Assert.Equal("Waiting for players 3/4", Game.Text("TXTMode2PlayerWait"));
             Assert.Equal(GameManager.GameState.Wating, Gm.gameState);
+            PhotonServer.PlayerLeaves(g2);
+            Game.Do("wait 1");
+            Assert.Equal(2, PhotonNetwork.room.GetSize().Sum());
+            PhotonServer.PlayerJoins("g2");
             PhotonServer.PlayerJoins("g3");
             Game.Do("wait 2");
             Assert.Equal(GameManager.GameState.PlayCountDown, Gm.gameState);
@@ -252,6 +266,9 @@ namespace PelreLin.Tests
             Assert.True(me.gameObject.activeSelf);
             Assert.Equal(me.turret, me.camFollow.target);
             Assert.Equal(me.maxHealth, me.GetView().GetHealth());
+
+            killer.GetComponent<Player>().TakeDamage(me.maxHealth, me.GetView().viewID);
+            Assert.Equal("1", Game.Text("killCounter0"));
         }
     }
 }

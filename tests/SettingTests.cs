@@ -54,16 +54,27 @@ namespace PelreLin.Tests
             Assert.Equal("다이아", Game.Text("TXT_diaLabel"));
         }
 
+        [Fact]
+        public void SettingsMarkTheLanguageInUseWithoutChangingIt()
+        {
+            SignUp("langless", "English");
+            Game.Do("open Setting");
+            Assert.True(Marked("IMGSelectLanguage1") && !Marked("IMGSelectLanguage0"));
+            Assert.Equal("Gold", Game.Text("TXT_goldLabel"));
+        }
+
+        // saved -1: no choice saved.
         [Theory]
-        [InlineData("Korean", 0, 0)]
-        [InlineData("Russian", 0, 9)]
-        [InlineData("German", 0, 1)]
+        [InlineData("Korean", -1, 0)]
+        [InlineData("Russian", -1, 9)]
+        [InlineData("German", -1, 1)]
         [InlineData("Korean", 8, 8)]
+        [InlineData("English", 0, 0)]
         public void LanguageIsTheSavedChoiceElseTheSystemLanguage(string system, int saved, int expected)
         {
             Environment.SetEnvironmentVariable("PELRELIN_SYSTEM_LANGUAGE", system);
             Game.Start("lang");
-            PlayerPrefs.SetInt("activeLanguage", saved);
+            if (saved >= 0) PlayerPrefs.SetInt("activeLanguage", saved);
             Assert.Equal(expected, BackendSignUp.instance.GetLanguageNumber());
         }
 

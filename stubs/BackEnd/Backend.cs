@@ -254,6 +254,7 @@ namespace BackEnd
         {
             public static BackendReturnObject RankList()
             {
+                if (Failing.Contains(nameof(RankList))) return Unavailable();
                 var rows = new List<JsonData>();
                 foreach (JsonData r in List("ranks"))
                 {
@@ -323,6 +324,7 @@ namespace BackEnd
         {
             public static BackendReturnObject GetProbabilityCardList()
             {
+                if (Failing.Contains(nameof(GetProbabilityCardList))) return Unavailable();
                 var rows = new List<JsonData>();
                 foreach (JsonData c in List("probabilityCards"))
                 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using LitJson;
 
 namespace BackEnd
@@ -44,6 +45,8 @@ namespace BackEnd
         internal static bool initialized;
         internal static readonly Dictionary<string, string> savedCharts = new Dictionary<string, string>();
         internal static readonly Random random = new Random();
+        // Host only (tests): the calls named here answer 503, as when the network fails.
+        public static readonly HashSet<string> Failing = new HashSet<string>();
 
         static BackendServer()
         {
@@ -58,6 +61,7 @@ namespace BackEnd
             me = null;
             initialized = false;
             savedCharts.Clear();
+            Failing.Clear();
         }
 
         public static string StatePath =>
@@ -182,11 +186,14 @@ namespace BackEnd
         internal static BackendReturnObject Fail(string code, string errorCode, string message) =>
             new BackendReturnObject(code, errorCode, message, "{}");
 
-        internal static BackendReturnObject SignedIn(Func<ServerAccount, BackendReturnObject> call)
+        internal static BackendReturnObject SignedIn(Func<ServerAccount, BackendReturnObject> call, [CallerMemberName] string name = null)
         {
             _ = State;
+            if (Failing.Contains(name)) return Unavailable();
             return me == null ? Fail("401", "BadUnauthorizedException", "bad access_token, 잘못된 access_token 입니다") : call(me);
         }
+
+        internal static BackendReturnObject Unavailable() => Fail("503", "ServiceUnavailable", "service unavailable");
 
         internal static BackendReturnObject NotFound(string what) => Fail("404", "NotFoundException", what + " not found, " + what + "을(를) 찾을 수 없습니다");
     }

@@ -13,7 +13,7 @@ public static class PhotonNetwork
 
     private static readonly Queue<Action> queue = new Queue<Action>();
     private static readonly List<GameObject> instantiated = new List<GameObject>();
-    private static readonly Dictionary<(Type, string, int, bool, bool), MethodInfo> methods = new Dictionary<(Type, string, int, bool, bool), MethodInfo>();
+    private static readonly Dictionary<(Type, string, int, bool), MethodInfo> methods = new Dictionary<(Type, string, int, bool), MethodInfo>();
     private static PhotonHandler handler;
     private static ClientState state;
     private static CloudRegionCode region;
@@ -332,7 +332,7 @@ public static class PhotonNetwork
         foreach (var mb in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>())
         {
             if (mb == null) continue;
-            var m = FindMethod(mb.GetType(), method, args.Length, false, false);
+            var m = FindMethod(mb.GetType(), method, args.Length, false);
             if (m == null) continue;
             // Each receiver on its own, as with SendMessage: an exception is logged and the others still hear it.
             try { m.Invoke(mb, args); }
@@ -344,9 +344,9 @@ public static class PhotonNetwork
         }
     }
 
-    internal static MethodInfo FindMethod(Type type, string name, int argc, bool rpc, bool lenient)
+    internal static MethodInfo FindMethod(Type type, string name, int argc, bool rpc)
     {
-        var key = (type, name, argc, rpc, lenient);
+        var key = (type, name, argc, rpc);
         MethodInfo found;
         if (methods.TryGetValue(key, out found)) return found;
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -355,7 +355,7 @@ public static class PhotonNetwork
             {
                 if (m.Name != name || (rpc && !Attribute.IsDefined(m, typeof(PunRPC), true))) continue;
                 var ps = m.GetParameters();
-                if (ps.Length == argc || (lenient && ps.Length > argc)
+                if (ps.Length == argc
                     || (rpc && ps.Length == argc + 1 && ps[argc].ParameterType == typeof(PhotonMessageInfo)))
                 {
                     found = m;

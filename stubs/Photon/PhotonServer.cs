@@ -1,5 +1,5 @@
 // Stand-in for the Photon cloud behind PhotonNetwork: the rooms and friends of other devices, kept in this process.
-// Host-only (example, tests): AddRoom, SetFriendOnline, PlayerJoins.
+// Host-only (example, tests): AddRoom, SetFriendOnline, PlayerJoins, PlayerLeaves.
 // Settings read on first use: PELRELIN_PHOTON_ROOMS ("name:players/max[:key=value,...];...") and
 // PELRELIN_PHOTON_FRIENDS ("Bob@RoomA;Carol": online in a room, online in none).
 using System;
@@ -55,6 +55,13 @@ public static class PhotonServer
         var p = r.AddPlayer(new PhotonPlayer(false, 0, nickname));
         PhotonNetwork.Post("OnPhotonPlayerConnected", p);
         return p;
+    }
+
+    // That player leaves the room this client is in.
+    public static void PlayerLeaves(PhotonPlayer p)
+    {
+        PhotonNetwork.room.players.Remove(p);
+        PhotonNetwork.Post("OnPhotonPlayerDisconnected", p);
     }
 
     internal static Room Find(string name)

@@ -32,16 +32,15 @@ public class PhotonView : UnityEngine.MonoBehaviour
         return false;
     }
 
-    // Calls the [PunRPC] method of that name on each component of this GameObject; a null array fills the parameters with null.
+    // Calls the [PunRPC] method of that name on each component of this GameObject; a null array is no arguments.
     private void ExecuteRpc(string methodName, object[] args)
     {
-        bool lenient = args == null;
         args = args ?? new object[0];
         bool found = false;
         foreach (var mb in GetComponents<UnityEngine.MonoBehaviour>())
         {
             if (mb == null) continue;
-            var m = PhotonNetwork.FindMethod(mb.GetType(), methodName, args.Length, true, lenient);
+            var m = PhotonNetwork.FindMethod(mb.GetType(), methodName, args.Length, true);
             if (m == null) continue;
             found = true;
             var ps = m.GetParameters();
@@ -51,7 +50,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
                 var t = ps[i].ParameterType;
                 if (i < args.Length) call[i] = args[i];
                 else if (t == typeof(PhotonMessageInfo)) call[i] = new PhotonMessageInfo(PhotonNetwork.player, this);
-                else if (t.IsValueType) call[i] = System.Activator.CreateInstance(t);
             }
             PhotonNetwork.Call(m, mb, call);
         }
