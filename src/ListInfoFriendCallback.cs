@@ -37,13 +37,11 @@ namespace PelreLin {
             // with the database list, its contents are cleared there too.
             json.Clear();
             json = GameInfoDataBase.GetInstance().GetAllMyFriends()[idx];
-            // ToString is called before the null check, so a null row throws here and the check
-            // below never catches it.
-            strJson = json.ToString();
             if(json == null)
             {
                 return;
             }
+            strJson = json.ToString();
 
 
             GetFriendStatus();

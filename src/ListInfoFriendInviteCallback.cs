@@ -55,7 +55,7 @@ namespace PelreLin
         {
             FriendInfo fi;
             fi = GetFriendStatus();
-            if (BackendSignUp.instance.BackendIsDevelop()) Debug.LogFormat("FriendInfo:{0}, IsOnline:{1}, IsInRoom:{2}, Room:{3}", fi, fi.IsOnline, fi.IsInRoom, fi.Room, fi.Room);
+            if (fi != null && BackendSignUp.instance.BackendIsDevelop()) Debug.LogFormat("FriendInfo:{0}, IsOnline:{1}, IsInRoom:{2}, Room:{3}", fi, fi.IsOnline, fi.IsInRoom, fi.Room, fi.Room);
 
             yield break;
         }

@@ -17,6 +17,11 @@ namespace PelreLin
             TextSetData();
         }
 
+        private void OnDestroy()
+        {
+            TextTableCsv.lngFuntion -= TextSetData;
+        }
+
         private void TextSetData()
         {
             // Index 0 leaves the label blank without a lookup.

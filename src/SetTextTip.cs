@@ -17,6 +17,11 @@ namespace PelreLin
             TextSetData();
         }
 
+        private void OnDestroy()
+        {
+            TextTableCsv.lngFuntion -= TextSetData;
+        }
+
         private void TextSetData()
         {
             // There is no zero check here, so index 0 is looked up like any other.

@@ -83,7 +83,8 @@ namespace PelreLin
             PhotonNetwork.PhotonServerSettings.HostType = ServerSettings.HostingOption.PhotonCloud;
             PhotonNetwork.PhotonServerSettings.PreferredRegion = crCode;
             NetworkManagerCustom.GetInstance().PhotonSetting();
-            while (PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby)
+            while (PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby
+                && PhotonNetwork.connectionStateDetailed != ClientState.PeerCreated && PhotonNetwork.connectionStateDetailed != ClientState.Disconnected)
             {
                 yield return null;
             }

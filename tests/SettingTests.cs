@@ -54,6 +54,25 @@ namespace PelreLin.Tests
             Assert.Equal("다이아", Game.Text("TXT_diaLabel"));
         }
 
+        [Fact]
+        public void LabelsOfAnUnloadedSceneAreLetGo()
+        {
+            Environment.SetEnvironmentVariable("PELRELIN_SYSTEM_LANGUAGE", "Korean");
+            Game.Start("lang");
+            Text tip = Get<Text>("TXT_tip");
+            Game.Do("press InitBackentScene CreateAccount InputFieldNickName");
+            Game.Do("wait 2");
+            Text gold = Get<Text>("TXT_goldLabel");
+            Game.Do("scene 1");
+            Game.Do("wait 1");
+            Game.Do("open Setting");
+            Game.Do("press Setting BTNSettingLanguage 1");
+            Assert.Equal("Gold", Game.Text("TXT_goldLabel"));
+            Assert.Equal("골드", gold.text);
+            Assert.Equal("선생님이 돌아보기 전에 춤을 멈추세요!", tip.text);
+            Assert.Empty(Host.Errors);
+        }
+
         [Theory]
         [InlineData("Korean", 0, 0)]
         [InlineData("Russian", 0, 9)]
@@ -158,6 +177,20 @@ namespace PelreLin.Tests
             Assert.Equal("Server : " + name, Game.Text("textServer"));
             Assert.True(Marked("IMG_regionCode" + marked));
             Assert.Equal(marked == 9, Marked("IMG_regionCode9"));
+        }
+
+        [Fact]
+        public void ReconnectionThatFailsClosesTheLoadingWindow()
+        {
+            SignUp("traveller");
+            Game.Do("open Setting");
+            Game.Do("open SettingServerChange");
+            Game.Do("press SettingServerChange BTNChangeCloudRegion 0");
+            for (int i = 0; i < 40 && PhotonNetwork.connectionStateDetailed != ClientState.ConnectingToMasterserver; i++) Game.Do("wait 0.05");
+            Assert.Equal(ClientState.ConnectingToMasterserver, PhotonNetwork.connectionStateDetailed);
+            PhotonNetwork.Disconnect();
+            Game.Do("wait 1");
+            Assert.False(Game.Active("loadingWindow"));
         }
     }
 }
