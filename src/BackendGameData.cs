@@ -24,11 +24,11 @@ public class BackendGameData//백엔드 관련 함수들 처리 매니저
     /// </summary>
     public int GetUnixTimeSpan()
     {
-        var time = Backend.Utils.GetServerTime();
-        var dt1 = DateTime.Parse(time.GetReturnValuetoJSON()["utcTime"].ToString());
-        var dt2 = DateTime.Parse("1970-01-01 09:00:00");
+        var bro = Backend.Utils.GetServerTime();
+        var serverUtcTime = DateTime.Parse(bro.GetReturnValuetoJSON()["utcTime"].ToString());
+        var epochKst = DateTime.Parse("1970-01-01 09:00:00");
 
-        var span = dt1 - dt2;
+        var span = serverUtcTime - epochKst;
         var unixTimeSeconds = (int)span.TotalSeconds;
 
         return unixTimeSeconds;

@@ -274,8 +274,8 @@ namespace PelreLin
             if (bro.IsSuccess())
             {
                 JSONObject json = JSONObject.Create(bro.GetReturnValue(), -2, false, false);
-                int n = (int)json["serverStatus"].n;
-                switch (n)
+                int serverStatus = (int)json["serverStatus"].n;
+                switch (serverStatus)
                 {
                     case 0: //정상상태
                         BackendGetLatestVersion();
@@ -313,7 +313,7 @@ namespace PelreLin
 
                 if (version != Application.version)
                 {
-                    initBackentScene.UpdateStore((int)json["type"].n);
+                    initBackentScene.UpdateStore(type);
                 }
                 else
                 {
@@ -641,7 +641,7 @@ namespace PelreLin
         /// </summary>
         public void PushSetting()
         {
-            bool _bSwichStates = PlayerPrefs.GetInt("push") == 1 ? true : false;
+            bool _bSwichStates = PlayerPrefs.GetInt("push") == 1;
             if (_bSwichStates == true)//앱 수신 체크
             {          
                 Backend.Android.PutDeviceToken();
@@ -667,19 +667,19 @@ namespace PelreLin
         public void UpdateGold(int iValue, bool bPlus)
         {
             Data[] dataTable = GameInfoTable.GetInstance().GetTable_Data();
-            string data_key1 = dataTable[0].key;
-            JSONObject table_data1 = GameInfoDataBase.GetInstance().GetData_data();
-            string inDate = table_data1["inDate"]["S"].str;
-            Param param1 = new Param();
+            string data_key = dataTable[0].key;
+            JSONObject table_data = GameInfoDataBase.GetInstance().GetData_data();
+            string inDate = table_data["inDate"]["S"].str;
+            Param param = new Param();
 
-            int data1_gold = int.Parse(table_data1[data_key1]["S"].str);
+            int data_gold = int.Parse(table_data[data_key]["S"].str);
 
-            int val1_gold = (bPlus ? data1_gold + iValue : data1_gold - iValue); 
+            int valGold = (bPlus ? data_gold + iValue : data_gold - iValue); 
 
-            param1.Add(data_key1, val1_gold.ToString());
+            param.Add(data_key, valGold.ToString());
             
 
-            UpdateTableData("data", param1, inDate);
+            UpdateTableData("data", param, inDate);
 
         }
         public void UpdateTBC2Increase()
@@ -698,10 +698,10 @@ namespace PelreLin
             //데이터 시간
             string serverTime = GameInfoDataBase.GetServerTime();
             DateTime dateTime = DateTime.Parse(serverTime.Replace("\"", string.Empty));
-            DateTime dateTime2 = dateTime.AddMinutes(5);
+            DateTime tbc2ChargeTime = dateTime.AddMinutes(5);
 
 
-            param.Add(dataTable[6].key, dateTime2.ToString());
+            param.Add(dataTable[6].key, tbc2ChargeTime.ToString());
 
             string inDate = table_data["inDate"]["S"].str;
             UpdateTableData("data", param, inDate);
@@ -998,7 +998,6 @@ namespace PelreLin
                 {
                     var indate = json[0]["inDate"]["S"].str;
 
-                    bro = null;
                     bro = Backend.GameInfo.GetPublicContentsByGamerIndate(userFreeInfo.table_key, indate);
                     
                     if (BackendIsDevelop())
@@ -1274,9 +1273,9 @@ namespace PelreLin
 
         public BackendReturnObject GetMode1MyRank()
         {
-            DataTable_rank rank1Info = GameInfoTable.GetInstance().GetTable_rank();
+            DataTable_rank rankInfo = GameInfoTable.GetInstance().GetTable_rank();
 
-            string myScore = rank1Info.mode1_unlimit_hScore;
+            string myScore = rankInfo.mode1_unlimit_hScore;
 
             JSONObject jobj = GameInfoDataBase.GetInstance().GetRanksList();
 
@@ -1288,10 +1287,9 @@ namespace PelreLin
 
 
             string uuid ="null";
-            string rankScore = "null";
             for (int i = 0; jobj != null && i < jobj.Count; ++i)
             {
-                if (jobj[i]["range"]["S"].str == myScore.ToString())
+                if (jobj[i]["range"]["S"].str == myScore)
                 {
                     uuid = jobj[i]["uuid"]["S"].str;
                 }
@@ -1304,9 +1302,9 @@ namespace PelreLin
 
         public BackendReturnObject GetMode2MyRank()
         {
-            DataTable_rank rank2Info = GameInfoTable.GetInstance().GetTable_rank();
+            DataTable_rank rankInfo = GameInfoTable.GetInstance().GetTable_rank();
 
-            string myScore = rank2Info.mode2_unlimit_hScore;
+            string myScore = rankInfo.mode2_unlimit_hScore;
 
             JSONObject jobj = GameInfoDataBase.GetInstance().GetRanksList();
 
@@ -1319,7 +1317,7 @@ namespace PelreLin
             string uuid = "null";
             for (int i = 0; jobj != null && i < jobj.Count; ++i)
             {
-                if (jobj[i]["range"]["S"].str.ToString() == myScore.ToString())
+                if (jobj[i]["range"]["S"].str.ToString() == myScore)
                     uuid = jobj[i]["uuid"]["S"].str;
             }
 

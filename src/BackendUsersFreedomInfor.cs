@@ -82,11 +82,11 @@ namespace PelreLin
 
                 if (BRO.IsSuccess())
                 {
-                    JSONObject temp = JSONObject.Create(BRO.GetReturnValuetoJSON()["rows"].ToJson());
+                    JSONObject rows = JSONObject.Create(BRO.GetReturnValuetoJSON()["rows"].ToJson());
 
-                    if (temp.Count > 0)
+                    if (rows.Count > 0)
                     {
-                        obj_userFreedomInfo = temp[0];
+                        obj_userFreedomInfo = rows[0];
                     }
                 }
             }

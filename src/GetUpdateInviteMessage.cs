@@ -17,8 +17,8 @@ namespace PelreLin
             Debug.LogFormat("j_inviteMessage\n{0}", j_inviteMessage);
             UIMain uiMain = FindObjectOfType<UIMain>();
             //초대 메시지의 키값을 제거후 보내기
-            string key = j_inviteMessage["content"]["S"].str.Replace("$invite$", string.Empty);
-            uiMain.FriendInvitJoinRoom(key);
+            string roomName = j_inviteMessage["content"]["S"].str.Replace("$invite$", string.Empty);
+            uiMain.FriendInvitJoinRoom(roomName);
         }
 
         IEnumerator Start()

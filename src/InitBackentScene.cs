@@ -115,7 +115,7 @@ namespace PelreLin
         public void CreateAccount(InputField idInputField)
         {
             // Removes only space characters, so "a b" becomes "ab", while tabs stay.
-            var OnlyWord = System.Text.RegularExpressions.Regex.Replace(idInputField.text.ToString(), @" ", string.Empty);
+            var OnlyWord = System.Text.RegularExpressions.Regex.Replace(idInputField.text, @" ", string.Empty);
             
             if (string.IsNullOrEmpty(OnlyWord))
             {

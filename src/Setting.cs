@@ -36,7 +36,7 @@ namespace PelreLin
         [SerializeField]
         Color CLR_alpha1;
 
-        float nTime = 0f;
+        float nextPingTime = 0f;
         private void OnEnable()
         {
             SettingSetData();
@@ -67,10 +67,10 @@ namespace PelreLin
 
         private void Update()
         {
-            if (nTime < Time.time)
+            if (nextPingTime < Time.time)
             {
                 textServerPing.text = string.Format("Ping : {0}ms", PhotonNetwork.GetPing());
-                nTime = Time.time + 0.5f;
+                nextPingTime = Time.time + 0.5f;
             }
         }
 
@@ -100,7 +100,7 @@ namespace PelreLin
 
         public void BTNMusicSound()
         {
-            PlayerPrefs.SetFloat("musicSound", (float)SLD_music_sound.value);           
+            PlayerPrefs.SetFloat("musicSound", SLD_music_sound.value);           
             if (BackendSignUp.instance.BackendIsDevelop())Debug.Log(PlayerPrefs.GetFloat("musicSound"));
 
             AudioManager.GetInstance().SettingMusicVolume();
@@ -109,7 +109,7 @@ namespace PelreLin
 
         public void BTNEffectSound()
         {
-            PlayerPrefs.SetFloat("effectSound", (float)SLD_effect_sound.value);
+            PlayerPrefs.SetFloat("effectSound", SLD_effect_sound.value);
             if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log(PlayerPrefs.GetFloat("effectSound"));
 
             AudioManager.GetInstance().SettingEffectVolume();

@@ -44,7 +44,7 @@ namespace PelreLin
         {
             // Random.Range with int arguments excludes the max, so any row can be picked. An empty
             // table throws here.
-            return rowList[Random.Range(0, rowList.Count)].nickname.ToString();
+            return rowList[Random.Range(0, rowList.Count)].nickname;
         }
 
         public int NumRows()
