@@ -7,7 +7,7 @@ namespace PelreLin
     /// </summary>
     public class DamageManager : MonoBehaviour 
     {
-        public virtual int ApplayDamage(int damage, Vector3 dirdamge, GameObject attacker)
+        public virtual int ApplayDamage(int damage, Vector3 damageDir, GameObject attacker)
         {
             int returndamage = 0;
 

@@ -108,7 +108,7 @@ namespace PelreLin
         // Use this for initialization
         private IEnumerator Start()
         {
-            option_vibration = (PlayerPrefs.GetInt("vibration") == 1) ? true : false;
+            option_vibration = PlayerPrefs.GetInt("vibration") == 1;
 
             PlayGameMode gMode = NetworkManagerCustom.GetInstance().playGameMode;
 
@@ -220,13 +220,13 @@ namespace PelreLin
         /// </summary>
         private IEnumerator CountStart()
         {
-            int cnt3 = 5;
+            int countdown = 5;
 
             // Sending the count of 0 still takes its own one-second wait before play starts.
-            while (cnt3 >= 0)
+            while (countdown >= 0)
             {
-                photonView.RPC("RpcStartCountDown", PhotonTargets.AllViaServer, (short)cnt3, (short)(PhotonNetwork.room.PlayerCount + AIBotPlayer.Count));
-                cnt3--;
+                photonView.RPC("RpcStartCountDown", PhotonTargets.AllViaServer, (short)countdown, (short)(PhotonNetwork.room.PlayerCount + AIBotPlayer.Count));
+                countdown--;
                 yield return new WaitForSeconds(1);
             }
         }
@@ -241,8 +241,7 @@ namespace PelreLin
 
         private int RoomPlayerCount()
         {
-            int cnt = PhotonNetwork.room.PlayerCount + AIBotPlayer.Count;
-            return cnt;
+            return PhotonNetwork.room.PlayerCount + AIBotPlayer.Count;
         }
 
         /// <summary>
@@ -339,7 +338,7 @@ namespace PelreLin
         /// </summary>
         public void RoomOpenSetting()
         {
-            if (PhotonNetwork.isMasterClient && (int)gm_gameMode == (int)PlayGameMode.Mode1) // 모드 체크
+            if (PhotonNetwork.isMasterClient && gm_gameMode == PlayGameMode.Mode1) // 모드 체크
             {
                 if (GetInstance().gameState != GameState.GameOver)
                 {
@@ -558,8 +557,7 @@ namespace PelreLin
         {
             int mode = (int)NetworkManagerCustom.GetInstance().playGameMode;
             GameMode GMTable = GameInfoTable.GetInstance().GetTable_GameMode()[mode];
-            int loadSceneIdx = GMTable.sceneIdx;
-            return loadSceneIdx;
+            return GMTable.sceneIdx;
         }
 
         /// <summary>
@@ -635,8 +633,6 @@ namespace PelreLin
             // 팀원이 0명 이상일때 = 봇이 있을때
             if (AIBotPlayer.Count > 0)
             {
-                Dictionary<int, PlayerAIBot> aiBotPlayer = AIBotPlayer;
-
                 for (int j = 0; j < NetworkManagerCustom.GetInstance().maxPlayers; j++)
                 {
                     if (AIBotPlayer.ContainsKey(j))
@@ -644,7 +640,7 @@ namespace PelreLin
                         string[] tempScore = new string[]
                         {
                             (j + 1).ToString(), // bot idx // team_idx
-                            aiBotPlayer[j].AI_nickName,
+                            AIBotPlayer[j].AI_nickName,
                             "0"
                         };
 
@@ -723,23 +719,23 @@ namespace PelreLin
         }
 
         // AI Bot Player List 넣었다빼기
-        public void AddAIData(int teamIdx, PlayerAIBot PABObject)
+        public void AddAIData(int teamIdx, PlayerAIBot bot)
         {
             // Storing a bot in a slot that already holds one destroys the old networked object
             // first.
-            Dictionary<int, PlayerAIBot> TempAIBot = GetInstance().AIBotPlayer;
+            Dictionary<int, PlayerAIBot> aiBots = GetInstance().AIBotPlayer;
 
-            if (TempAIBot.ContainsKey(teamIdx))
+            if (aiBots.ContainsKey(teamIdx))
             {
-                if (TempAIBot[teamIdx] != null)
+                if (aiBots[teamIdx] != null)
                 {
-                    PhotonNetwork.Destroy(TempAIBot[teamIdx].gameObject);
+                    PhotonNetwork.Destroy(aiBots[teamIdx].gameObject);
                 }
-                GetInstance().AIBotPlayer[teamIdx] = PABObject;
+                GetInstance().AIBotPlayer[teamIdx] = bot;
             }
             else
             {
-                GetInstance().AIBotPlayer.Add(teamIdx, PABObject);
+                GetInstance().AIBotPlayer.Add(teamIdx, bot);
             }
         }
 
@@ -753,7 +749,7 @@ namespace PelreLin
             if (PhotonNetwork.isMasterClient == false)
                 return;
 
-            Dictionary<int, PlayerAIBot> TempAIBot = GetInstance().AIBotPlayer;
+            Dictionary<int, PlayerAIBot> aiBots = GetInstance().AIBotPlayer;
             List<short> noPlayerTeam = new List<short>();
 
             for (int teamIdx = 0; teamIdx < PhotonNetwork.room.MaxPlayers; teamIdx++)
@@ -793,7 +789,7 @@ namespace PelreLin
                 {
                     int teamIdx = noPlayerTeam[j];
 
-                    if (TempAIBot.ContainsKey(teamIdx))
+                    if (aiBots.ContainsKey(teamIdx))
                     {
                         if (BackendSignUp.instance.BackendIsDevelop())
                         {
@@ -821,17 +817,17 @@ namespace PelreLin
                 if (BackendSignUp.instance.BackendIsDevelop())
                     Debug.Log("<color=yellow>" + AITeamIdx + "자리에 AI <CHAR IDX [" + AICharIdx + "]> 생성한다</color>");
 
-                RPCAddAIBotPlayer(AITeamIdx, AICharIdx);
+                SpawnAIBotPlayer(AITeamIdx, AICharIdx);
             }
 
             GetInstance().RoomOpenSetting();
         }
 
         /// <summary>
-        /// Despite its name, this is a plain local call, not an RPC. InstantiateSceneObject makes
-        /// the bot a room object that belongs to the room rather than to one player.
+        /// InstantiateSceneObject makes the bot a room object that belongs to the room rather than
+        /// to one player.
         /// </summary>
-        private void RPCAddAIBotPlayer(short AITeamIdx, short AICharIdx)
+        private void SpawnAIBotPlayer(short AITeamIdx, short AICharIdx)
         {
             if (PhotonNetwork.isMasterClient == false)
                 return;
@@ -863,15 +859,15 @@ namespace PelreLin
         {
             // Assumes GetSize returns at least teams.Length entries. Otherwise the index goes out
             // of range.
-            int[] room = PhotonNetwork.room.GetSize();
+            int[] sizes = PhotonNetwork.room.GetSize();
             int slot = 0;
-            int minTeamSize = room[0];
+            int minTeamSize = sizes[0];
 
             for (int c = 0; c < teams.Length; c++)
             {
-                if (room[c] < minTeamSize)
+                if (sizes[c] < minTeamSize)
                 {
-                    minTeamSize = room[c];
+                    minTeamSize = sizes[c];
                     slot = c;
                 }
             }
@@ -1001,11 +997,11 @@ namespace PelreLin
 
                 StartCoroutine(NewPlayerCreate(player));
 
-                for (int teams = 0; teams < PhotonNetwork.room.MaxPlayers; teams++)
+                for (int slot = 0; slot < PhotonNetwork.room.MaxPlayers; slot++)
                 {
-                    if (GetInstance().AIBotPlayer.ContainsKey(teams))
+                    if (GetInstance().AIBotPlayer.ContainsKey(slot))
                     {
-                        GetInstance().AIBotPlayer[teams].NewPlayerAIBotStatusSetting();
+                        GetInstance().AIBotPlayer[slot].NewPlayerAIBotStatusSetting();
                     }
                 }
 

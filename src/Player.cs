@@ -639,10 +639,10 @@ namespace PelreLin
 			{
 				this.dMyDanceTotalTime += dMyDancePlayTime;
 
-				double dMaxScore = GetView().GetPlayDanceTime();
+				double dSharedPlayTime = GetView().GetPlayDanceTime();
 				// The shared play time is only raised, never lowered, so a smaller local total
 				// can't overwrite a larger one already on the view.
-				if (dMaxScore < this.dMyDanceTotalTime)
+				if (dSharedPlayTime < this.dMyDanceTotalTime)
 				{
 					GetView().SetPlayDanceTime(this.dMyDanceTotalTime);
 				}
@@ -812,8 +812,8 @@ namespace PelreLin
             // The spread grows with rebound. At 30 the random offset is at most about 1 unit on a
             // forward distance of 15.
             Vector2 vRandomPoint = (UnityEngine.Random.insideUnitCircle * rebound * 0.033f);
-            Vector3 vTartgeWorldPoint = trnsMy.TransformDirection(new Vector3(vRandomPoint.x, vRandomPoint.y, 15.0f));
-            if (Physics.Raycast(this.GIZMO.position, vTartgeWorldPoint, out hit, maxRange))
+            Vector3 vTargetDir = trnsMy.TransformDirection(new Vector3(vRandomPoint.x, vRandomPoint.y, 15.0f));
+            if (Physics.Raycast(this.GIZMO.position, vTargetDir, out hit, maxRange))
             {
                 BEAM.SetPosition(1, hit.point);
 
@@ -902,7 +902,7 @@ namespace PelreLin
         protected void OnHealthChange(int value)
         {
             // Health is shown as a fraction of maxHealth, for example 5 of 10 gives 0.5.
-            healthSlider.value = (float)value / (float)maxHealth;
+            healthSlider.value = (float)value / maxHealth;
         }
 
         protected void OnShieldChange(int value)
@@ -910,7 +910,7 @@ namespace PelreLin
             shieldSlider.value = value;
         }
 
-        public void TakeDamage(int damage, int otr_viewId)
+        public void TakeDamage(int damage, int attackerViewId)
         {
             int health = GetView().GetHealth();
             health -= damage;
@@ -921,7 +921,7 @@ namespace PelreLin
                 GetView().SetHealth(maxHealth);
                 GetView().SetBullet(0);
                 // Update all remote by RPC
-                GetView().RPC("RpcRespawn", PhotonTargets.All, otr_viewId);
+                GetView().RPC("RpcRespawn", PhotonTargets.All, attackerViewId);
 
             }
             else
@@ -932,7 +932,7 @@ namespace PelreLin
 
         // RPC's 
         [PunRPC]
-        protected virtual void RpcRespawn(int killOwnerId = -1)
+        protected virtual void RpcRespawn(int killerViewId = -1)
         {
             if (BackendSignUp.instance.BackendIsDevelop() == true)
             {
@@ -945,7 +945,7 @@ namespace PelreLin
 
             if (!isActive)
             {
-                if (killOwnerId == GameManager.GetInstance().localPlayer.GetView().viewID)
+                if (killerViewId == GameManager.GetInstance().localPlayer.GetView().viewID)
                 {
                     GameManager.GetInstance().uiGame.killCounter[0].text = (int.Parse(GameManager.GetInstance().uiGame.killCounter[0].text) + 1).ToString();
                     GameManager.GetInstance().uiGame.killCounter[0].GetComponent<Animator>().Play("Animation");
@@ -981,11 +981,11 @@ namespace PelreLin
             }
             else
             {
-                if (killOwnerId != -1)
+                if (killerViewId != -1)
                 {
                     if (BackendSignUp.instance.BackendIsDevelop() == true)
                     {
-                        Debug.Log("killOwnerId : " + killOwnerId);
+                        Debug.Log("killOwnerId : " + killerViewId);
                     }
                     var objs = GameObject.FindGameObjectsWithTag("Player");
                     for (int i = 0; i < objs.Length; ++i)
@@ -1000,7 +1000,7 @@ namespace PelreLin
 
                             // The killer is found by view id among the objects tagged Player. If
                             // no id matches, killedBy keeps its old value.
-                            if (pv.viewID == killOwnerId)
+                            if (pv.viewID == killerViewId)
                             {
                                 killedBy = pv.gameObject;
                                 break;
