@@ -43,11 +43,11 @@ namespace PelreLin
         /// <summary>
         /// The loading window is toggled only if a UIMain was found in Awake.
         /// </summary>
-        void Loading(bool bASelf)
+        void Loading(bool active)
         {
             if(uiMain)
             {
-                uiMain.loadingWindow.SetActive(bASelf);
+                uiMain.loadingWindow.SetActive(active);
             }
         }
         /// <summary>
@@ -93,7 +93,7 @@ namespace PelreLin
         IEnumerator cFriendAdd(string nick)
         {
             // All spaces are removed before the checks, so "a b" is searched as "ab".
-            string nickname = Regex.Replace(nick.ToString(), @" ", string.Empty);
+            string nickname = Regex.Replace(nick, @" ", string.Empty);
 
             // 닉네임 입력안했으면
             if (string.IsNullOrEmpty(nickname))
@@ -125,7 +125,7 @@ namespace PelreLin
             Loading(true);
             // The friend is looked up first, and the request is sent only after that lookup
             // finishes.
-            yield return StartCoroutine(BackendSignUp.instance.Social_RegisterFindFriends(nickname.ToString()));
+            yield return StartCoroutine(BackendSignUp.instance.Social_RegisterFindFriends(nickname));
             yield return StartCoroutine(BackendSignUp.instance.Social_SendFriendRequest());
 
             // The active tab is refreshed before the loading window is hidden.
@@ -211,13 +211,13 @@ namespace PelreLin
             }
 
             // 닉네임
-            string nm = obj["nickname"]["S"].str;
+            string nickname = obj["nickname"]["S"].str;
 
-            JSONObject jsObj = BackendSignUp.instance.GetPublicContentsByGamerIndate(nm);
+            JSONObject freeInfo = BackendSignUp.instance.GetPublicContentsByGamerIndate(nickname);
 
             // No public data found shows notice 1016, the same notice used when adding your own
             // nickname.
-            if (jsObj == null)
+            if (freeInfo == null)
             {
                 if (BackendSignUp.instance.BackendIsDevelop())
                 {
@@ -229,7 +229,7 @@ namespace PelreLin
             }
 
             popup_FriendInfoView.gameObject.SetActive(true);
-            popup_FriendInfoView.SetData(obj, jsObj);
+            popup_FriendInfoView.SetData(obj, freeInfo);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace PelreLin
             // An empty inDate means no delete popup is pending, so nothing is sent.
             if(delete_f_inDate != string.Empty)
             {
-                BackEnd.BackendReturnObject bro = BackendSignUp.instance.Social_BreakFriend(delete_f_inDate);
+                BackendSignUp.instance.Social_BreakFriend(delete_f_inDate);
                 // The list is reloaded through uiMain.friendListMng, not through this instance.
                 uiMain.friendListMng.ListGetFriends(); // 친구 > 친구 리스트 갱신
                 delete_f_inDate = string.Empty;

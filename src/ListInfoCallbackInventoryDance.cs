@@ -59,10 +59,10 @@ namespace PelreLin {
             // Numbering starts at 1 for display, so item 0 shows as "no.1".
             text.text = string.Format("no.{0}", (valueIdx + 1).ToString());
 
-            var nowWork = uiMain.inventoryMng.NowPartsIdx(table.idx_property_key);
+            var equippedIdx = uiMain.inventoryMng.NowPartsIdx(table.idx_property_key);
             // The equipped value is compared as a string, so it must be written exactly as
             // valueIdx.ToString().
-            if (nowWork == valueIdx.ToString())
+            if (equippedIdx == valueIdx.ToString())
             {
                 uiMain.inventoryMng.SelectBg(useItemImage);
                 useItemImage.color = alpho_1;

@@ -36,9 +36,7 @@ namespace PelreLin {
                 layoutElement.preferredHeight = 48;
             }
 
-            string name = "Cell " + idx.ToString();
-            // The object name is the bare index, such as "4"; the local string built above is not
-            // used.
+            // The object name is the bare index, such as "4".
             gameObject.name = idx.ToString();
         }
     }

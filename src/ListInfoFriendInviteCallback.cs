@@ -96,12 +96,12 @@ namespace PelreLin
 
             string nickname = json["nickname"]["S"].str;
 
-            string getGamerInDate = GameInfoDataBase.GetInstance().GetGamerInDate(json["nickname"]["S"].str);
+            string friendInDate = GameInfoDataBase.GetInstance().GetGamerInDate(json["nickname"]["S"].str);
             bool bSuccess = false;
             if (GameManager.GetInstance().uiGame.inviteList.ContainsKey(nickname))
             {
-                float nonTime = GameManager.GetInstance().uiGame.inviteList[nickname];
-                if (nonTime < Time.time)
+                float nextInviteTime = GameManager.GetInstance().uiGame.inviteList[nickname];
+                if (nextInviteTime < Time.time)
                 {
                     GameManager.GetInstance().uiGame.inviteList[nickname] = Time.time + 10f;
                     bSuccess = true;
@@ -118,7 +118,7 @@ namespace PelreLin
                 bSuccess = true;
             }
 
-            if (getGamerInDate == "null")
+            if (friendInDate == "null")
             {
                 if (BackendSignUp.instance.BackendIsDevelop()) Debug.Log("<color=red>error:초대할 친구의 inDate정보가 없다.</color>");
                 yield break;
@@ -131,7 +131,7 @@ namespace PelreLin
             }
 
             yield return BackendSignUp.instance.Social_SendMessage(
-                getGamerInDate,
+                friendInDate,
                 string.Format("$invite${0}", roomName)
                 );
 

@@ -73,10 +73,10 @@ namespace PelreLin {
             if (BRO.IsSuccess())
             {
                 var dJson = JSONObject.Create(BRO.GetReturnValue());
-                var row = dJson["rows"];
+                var rows = dJson["rows"];
 
                 // An unknown nickname ends quietly.
-                if (row.Count == 0)
+                if (rows.Count == 0)
                 {
                     if (BackendSignUp.instance.BackendIsDevelop())
                     {
@@ -89,7 +89,7 @@ namespace PelreLin {
                 // Cleared so the wait loop can detect the second reply.
                 BRO = null;
 
-                BackEnd.Backend.GameInfo.GetPublicContentsByGamerIndate(infoTable.table_key, row[0]["inDate"]["S"].str, (callback) =>
+                BackEnd.Backend.GameInfo.GetPublicContentsByGamerIndate(infoTable.table_key, rows[0]["inDate"]["S"].str, (callback) =>
                 {
                     BRO = callback;
                 });

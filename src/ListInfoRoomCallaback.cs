@@ -29,8 +29,8 @@ namespace PelreLin {
         {
             IDX = idx;
 
-            // The cast assumes alRoom holds RoomInfo. idx must be inside the list.
-            var roomInfo = (RoomInfo)uiMain.alRoom[idx];
+            // idx must be inside the list.
+            var roomInfo = uiMain.alRoom[idx];
 
             // Numbering starts at 1 for display, so room 0 shows as 1.
             text_RoomIdx.text = (idx + 1).ToString();
@@ -63,10 +63,8 @@ namespace PelreLin {
 
             // Joins by index, so the room list must not have changed order since this cell was
             // filled.
-            var check = uiMain.CustomJoinRoom(IDX);
-
             // A failed join redraws this cell so it shows the current count and state.
-            if (!check)
+            if (!uiMain.CustomJoinRoom(IDX))
             {
                 ScrollCellIndex(IDX);
 

@@ -31,11 +31,11 @@ namespace PelreLin
         /// </summary>
         void CreatePreviewCharacter()
         {
-            int charCountIdx = NetworkManagerCustom.GetInstance().playerCharStatus.Length;
+            int charPrefabCount = NetworkManagerCustom.GetInstance().playerCharStatus.Length;
 
-            characterStatus_infoView = new CharacterStatus [charCountIdx];
+            characterStatus_infoView = new CharacterStatus [charPrefabCount];
 
-            for (int i = 0; i < charCountIdx; i++)
+            for (int i = 0; i < charPrefabCount; i++)
             {
                 GameObject obj = Instantiate<GameObject>(NetworkManagerCustom.GetInstance().playerCharStatus[i], Vector3.zero, Quaternion.identity);
                 CharacterStatus status = obj.GetComponent<CharacterStatus>();
@@ -91,7 +91,7 @@ namespace PelreLin
             
             string mode2_rank = freeInfo_obj.HasField(tableInfo_userfreeInfo.idx_property_key[8]) == false ? "null" : freeInfo_obj[tableInfo_userfreeInfo.idx_property_key[8]]["S"].str;
             
-            bool rank1NoData = false;
+            bool rank1Found = false;
             // Matches the friend by nickname, so two entries with the same nickname would give the
             // first one's rank. With no match the "no rank" text is shown instead.
             for (int i = 0; i < rank1_data.Count; i++)
@@ -99,23 +99,23 @@ namespace PelreLin
                 if (rank1_data[i]["nickname"]["S"].str == fNickName)
                 {
                     TXT_rank1.text = string.Format(TextTableMain.Instance.Find_IdxRegion("2073"), rank1_data[i]["rank"]["N"].n);
-                    rank1NoData = true;
+                    rank1Found = true;
                     break;
                 }
             }
-            if (!rank1NoData) TXT_rank1.text = TextTableMain.Instance.Find_IdxRegion("2074");
+            if (!rank1Found) TXT_rank1.text = TextTableMain.Instance.Find_IdxRegion("2074");
 
-            bool rank2NoData = false;
+            bool rank2Found = false;
             for (int i = 0; i < rank2_data.Count; i++)
             {
                 if (rank2_data[i]["nickname"]["S"].str == fNickName)
                 {
                     TXT_rank2.text = string.Format(TextTableMain.Instance.Find_IdxRegion("2073"), rank2_data[i]["rank"]["N"].n);
-                    rank2NoData = true;
+                    rank2Found = true;
                     break;
                 }
             }
-            if (!rank2NoData) TXT_rank2.text = TextTableMain.Instance.Find_IdxRegion("2074");
+            if (!rank2Found) TXT_rank2.text = TextTableMain.Instance.Find_IdxRegion("2074");
 
             // Online state comes only from the entry in the friend list whose nickname matches.
             // With no match the text keeps whatever it already held.

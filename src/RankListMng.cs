@@ -46,11 +46,10 @@ namespace PelreLin
         [SerializeField] Text[] fScore;
 
         /// <summary>
-        /// Once set, the matching rank column is not fetched again while this object lives. b1
-        /// guards mode 2 and b2 guards mode 1.
+        /// Once set, the matching rank column is not fetched again while this object lives.
         /// </summary>
-        bool b1;
-        bool b2;
+        bool mode2ColumnFetched;
+        bool mode1ColumnFetched;
 
 
         void Awake()
@@ -60,15 +59,15 @@ namespace PelreLin
         // Start is called before the first frame update
         void Start()
         {
-            int charCountIdx = NetworkManagerCustom.GetInstance().playerCharStatus.Length;
+            int charPrefabCount = NetworkManagerCustom.GetInstance().playerCharStatus.Length;
 
             // Three rank slots, each with one instance of every prefab, so showing a player only
             // means activating the matching one.
-            characterStatus_tapRank123 = new CharacterStatus [3, charCountIdx];
+            characterStatus_tapRank123 = new CharacterStatus [3, charPrefabCount];
 
             for (int i = 0; i < 3; i++)
             {
-                for (int j = 0; j < charCountIdx; j++)
+                for (int j = 0; j < charPrefabCount; j++)
                 {
                     GameObject obj = Instantiate<GameObject>(NetworkManagerCustom.GetInstance().playerCharStatus[j], Vector3.zero, Quaternion.identity);
                     CharacterStatus status = obj.GetComponent<CharacterStatus>();
@@ -83,9 +82,9 @@ namespace PelreLin
             }
 
             
-            characterStatus_infoView = new CharacterStatus [charCountIdx];
+            characterStatus_infoView = new CharacterStatus [charPrefabCount];
 
-            for (int i = 0; i < charCountIdx; i++)
+            for (int i = 0; i < charPrefabCount; i++)
             {
                 GameObject obj = Instantiate<GameObject>(NetworkManagerCustom.GetInstance().playerCharStatus[i], Vector3.zero, Quaternion.identity);
                 CharacterStatus status = obj.GetComponent<CharacterStatus>();
@@ -127,8 +126,8 @@ namespace PelreLin
                 TXT_tltle.text = TextTableMain.Instance.Find_IdxRegion("2055");
 
                 //조건처리
-                if (b1 == false) yield return StartCoroutine(BackendSignUp.instance.Rank_GetRankColumn(GameInfoTable.GetInstance().GetTable_rank().mode2_unlimit_hScore));
-                b1 = true;
+                if (mode2ColumnFetched == false) yield return StartCoroutine(BackendSignUp.instance.Rank_GetRankColumn(GameInfoTable.GetInstance().GetTable_rank().mode2_unlimit_hScore));
+                mode2ColumnFetched = true;
 
                 yield return StartCoroutine(Rank123St(GameInfoDataBase.GetInstance().GetRankColumn(GameInfoTable.GetInstance().GetTable_rank().mode2_unlimit_hScore)));
 
@@ -141,8 +140,8 @@ namespace PelreLin
                 TXT_tltle.text = TextTableMain.Instance.Find_IdxRegion("2054");
 
                 //조건처리
-                if (b2 == false) yield return StartCoroutine(BackendSignUp.instance.Rank_GetRankColumn(GameInfoTable.GetInstance().GetTable_rank().mode1_unlimit_hScore));
-                b2 = true;
+                if (mode1ColumnFetched == false) yield return StartCoroutine(BackendSignUp.instance.Rank_GetRankColumn(GameInfoTable.GetInstance().GetTable_rank().mode1_unlimit_hScore));
+                mode1ColumnFetched = true;
 
                 yield return StartCoroutine(Rank123St(GameInfoDataBase.GetInstance(). GetRankColumn(GameInfoTable.GetInstance().GetTable_rank().mode1_unlimit_hScore)));
 
@@ -247,7 +246,7 @@ namespace PelreLin
         /// </summary>
         private void TopRank123InfoView(int rank_idx, JSONObject userFreeInfo_obj)
         {
-            int charCountIdx = NetworkManagerCustom.GetInstance().playerCharStatus.Length;
+            int charPrefabCount = NetworkManagerCustom.GetInstance().playerCharStatus.Length;
 
 
             if (userFreeInfo_obj != null)
@@ -264,7 +263,7 @@ namespace PelreLin
 
                 short [] CharAry = new short []{(short)char0_idx, (short)char1_idx, (short)char2_idx, (short)char3_idx, (short)char4_idx, (short)char5_idx};
                 int loadCharIdx = GameInfoTable.GetInstance().GetLoadCharIdx(char0_idx.ToString());
-                for (int i = 0; i < charCountIdx; i++)
+                for (int i = 0; i < charPrefabCount; i++)
                 {
                     if (loadCharIdx != i)
                         characterStatus_tapRank123 [rank_idx, i].gameObject.SetActive(false);;
@@ -289,7 +288,7 @@ namespace PelreLin
             }
             else
             {
-                for (int i = 0; i < charCountIdx; i++)
+                for (int i = 0; i < charPrefabCount; i++)
                 {
                     characterStatus_tapRank123 [rank_idx, i].gameObject.SetActive(false);;
                 }
