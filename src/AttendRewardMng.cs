@@ -68,14 +68,14 @@ namespace PelreLin
             for (int i = 0; i < OBJ_rewardSuccess.Length; i++)
             {
                 // Only the current day gets the highlight effect.
-                OBJ_dayEffect[i].SetActive(i == day ? true : false);
+                OBJ_dayEffect[i].SetActive(i == day);
                 if (toDay)
                 {
-                    OBJ_rewardSuccess[i].SetActive(i < day ? true : false);
+                    OBJ_rewardSuccess[i].SetActive(i < day);
                 }
                 else
                 {
-                    OBJ_rewardSuccess[i].SetActive(i <= day ? true : false);
+                    OBJ_rewardSuccess[i].SetActive(i <= day);
                 }
             }
         }

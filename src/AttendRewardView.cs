@@ -20,7 +20,6 @@ namespace PelreLin
         public void SetData(int attendCnt)
         {
             AttendanceReward[] attendance = GameInfoTable.GetInstance().Get_AttendanceReward();
-            JSONObject attend = GameInfoDataBase.GetInstance().GetData_data();
 
             string rewardKey = attendance[attendCnt].rKey;
             int rewardVal = attendance[attendCnt].rVal;
@@ -75,14 +74,14 @@ namespace PelreLin
                 // value.
                 short[] runningInfo = { (short)_IdxCharacter, (short)_IdxAccessorieHead, (short)_IdxAccessorieBody, (short)_IdxAccessorieWeaponR, (short)_IdxDance, (short)_IdxFace };
 
-                int _myCharacter = GameInfoTable.GetInstance().GetLoadCharIdx(_IdxCharacter.ToString());
+                int loadCharIdx = GameInfoTable.GetInstance().GetLoadCharIdx(_IdxCharacter.ToString());
                 // GetLoadCharIdx must return an index within myMainCharacter.
-                myMainCharacter[_myCharacter].gameObject.SetActive(true);
-                myMainCharacter[_myCharacter].SetData(runningInfo, true);
+                myMainCharacter[loadCharIdx].gameObject.SetActive(true);
+                myMainCharacter[loadCharIdx].SetData(runningInfo, true);
                 // The animator needs a parameter named bDance_ plus the dance index, e.g.
                 // bDance_3.
-                myMainCharacter[_myCharacter].animator.SetBool(string.Format("bDance_{0}", _IdxDance), true);
-                myMainCharacter[_myCharacter].animator.SetFloat("dance_spd", 1);
+                myMainCharacter[loadCharIdx].animator.SetBool(string.Format("bDance_{0}", _IdxDance), true);
+                myMainCharacter[loadCharIdx].animator.SetFloat("dance_spd", 1);
             }
         }
         #endregion

@@ -45,12 +45,11 @@ namespace PelreLin
 		}
 
 
-		JSONObject rGetProbabilityCard()
+		JSONObject GetProbabilityCardRows()
 		{
 			BackEnd.BackendReturnObject bro = Backend.Probability.GetProbabilityCardList();
 			if (BackendSignUp.instance.BackendIsDevelop()) {Debug.LogFormat("Backend.Probability.GetProbabilityCardList bro {0}", bro);}
-			JSONObject json = JSONObject.Create(bro.GetReturnValue(), -2, false, false)["rows"] ?? new JSONObject();
-			return json;
+			return JSONObject.Create(bro.GetReturnValue(), -2, false, false)["rows"] ?? new JSONObject();
 		}
 
 		System.Collections.IEnumerator GachaCharacter()
@@ -78,7 +77,7 @@ namespace PelreLin
 			animator.SetBool("gacha_ready", false);
 
 
-			JSONObject jsonProbablityCard = rGetProbabilityCard();
+			JSONObject jsonProbablityCard = GetProbabilityCardRows();
 			GachaData table = GameInfoTable.GetInstance().GetTable_Gacha();
 			for (int i = 0; i < jsonProbablityCard.Count; i++)
 			{
@@ -149,11 +148,10 @@ namespace PelreLin
 		void GachaResult(int c_idx)
 		{
 			result.SetActive(true);
-			int varCidx = c_idx;
 			short[] n_info = new short[6]
-			{(short) varCidx, (short) 0, (short) 0, (short) 0, (short) 0, (short) 0};
+			{(short) c_idx, 0, 0, 0, 0, 0};
 
-			int loadCharIdx = GameInfoTable.GetInstance().GetLoadCharIdx(varCidx.ToString());
+			int loadCharIdx = GameInfoTable.GetInstance().GetLoadCharIdx(c_idx.ToString());
 			GameObject instRes = Instantiate(
 				NetworkManagerCustom.GetInstance().playerCharStatus[loadCharIdx],
 				Vector3.zero, Quaternion.identity);
@@ -175,7 +173,7 @@ namespace PelreLin
 		public void BTNGacha_AccessorieHead()
 		{
 			int resultIdx = -1;
-			JSONObject jsonProbablityCard = rGetProbabilityCard();
+			JSONObject jsonProbablityCard = GetProbabilityCardRows();
 			GachaData table = GameInfoTable.GetInstance().GetTable_Gacha();
 			for (int i = 0; i < jsonProbablityCard.Count; i++)
 			{
@@ -228,7 +226,7 @@ namespace PelreLin
 		public void BTNGacha_AccessorieBody()
 		{
 			int resultIdx = -1;
-			JSONObject jsonProbablityCard = rGetProbabilityCard();
+			JSONObject jsonProbablityCard = GetProbabilityCardRows();
 			GachaData table = GameInfoTable.GetInstance().GetTable_Gacha();
 			for (int i = 0; i < jsonProbablityCard.Count; i++)
 			{
@@ -281,7 +279,7 @@ namespace PelreLin
 		public void BTNGacha_AccessorieWeaponR()
 		{
 			int resultIdx = -1;
-			JSONObject jsonProbablityCard = rGetProbabilityCard();
+			JSONObject jsonProbablityCard = GetProbabilityCardRows();
 			GachaData table = GameInfoTable.GetInstance().GetTable_Gacha();
 			for (int i = 0; i < jsonProbablityCard.Count; i++)
 			{
@@ -334,7 +332,7 @@ namespace PelreLin
 		public void BTNGacha_Dance()
 		{
 			int resultIdx = -1;
-			JSONObject jsonProbablityCard = rGetProbabilityCard();
+			JSONObject jsonProbablityCard = GetProbabilityCardRows();
 			GachaData table = GameInfoTable.GetInstance().GetTable_Gacha();
 			for (int i = 0; i < jsonProbablityCard.Count; i++)
 			{
@@ -352,7 +350,7 @@ namespace PelreLin
 
 			if (resultIdx > 0)
 			{
-				Dance table_accessorie = GameInfoTable.GetInstance().GetTable_Dance();
+				Dance table_dance = GameInfoTable.GetInstance().GetTable_Dance();
 				var check = GameInfoDataBase.GetInstance().GetData_Dance(resultIdx);
 				if (check != null)
 				{
@@ -361,14 +359,14 @@ namespace PelreLin
 				else
 				{
 					Param param = new Param();
-					param.Add(table_accessorie.idx_property_key, resultIdx.ToString());
-					BackEnd.BackendReturnObject bro = BackendSignUp.instance.InsertTableData(table_accessorie.table_key, param);
+					param.Add(table_dance.idx_property_key, resultIdx.ToString());
+					BackEnd.BackendReturnObject bro = BackendSignUp.instance.InsertTableData(table_dance.table_key, param);
 					if (BackendSignUp.instance.BackendIsDevelop()) {Debug.Log(bro);}
 
 					if (bro.IsSuccess())
 					{
 						bro.Clear();
-						bro = BackendSignUp.instance.GetTableData(table_accessorie.table_key);
+						bro = BackendSignUp.instance.GetTableData(table_dance.table_key);
 						if (BackendSignUp.instance.BackendIsDevelop()) {Debug.Log(bro);}
 
 						if (!bro.IsSuccess())
@@ -387,7 +385,7 @@ namespace PelreLin
 		public void BTNGacha_Face()
 		{
 			int resultIdx = -1;
-			JSONObject jsonProbablityCard = rGetProbabilityCard();
+			JSONObject jsonProbablityCard = GetProbabilityCardRows();
 			GachaData table = GameInfoTable.GetInstance().GetTable_Gacha();
 			for (int i = 0; i < jsonProbablityCard.Count; i++)
 			{
@@ -405,7 +403,7 @@ namespace PelreLin
 
 			if (resultIdx > 0)
 			{
-				Face table_accessorie = GameInfoTable.GetInstance().GetTable_Face();
+				Face table_face = GameInfoTable.GetInstance().GetTable_Face();
 				var check = GameInfoDataBase.GetInstance().GetData_Face(resultIdx);
 				if (check != null)
 				{
@@ -414,14 +412,14 @@ namespace PelreLin
 				else
 				{
 					Param param = new Param();
-					param.Add(table_accessorie.idx_property_key, resultIdx.ToString());
-					BackEnd.BackendReturnObject bro = BackendSignUp.instance.InsertTableData(table_accessorie.table_key, param);
+					param.Add(table_face.idx_property_key, resultIdx.ToString());
+					BackEnd.BackendReturnObject bro = BackendSignUp.instance.InsertTableData(table_face.table_key, param);
 					if (BackendSignUp.instance.BackendIsDevelop()) {Debug.Log(bro);}
 
 					if (bro.IsSuccess())
 					{
 						bro.Clear();
-						bro = BackendSignUp.instance.GetTableData(table_accessorie.table_key);
+						bro = BackendSignUp.instance.GetTableData(table_face.table_key);
 						if (BackendSignUp.instance.BackendIsDevelop()) {Debug.Log(bro);}
 
 						if (!bro.IsSuccess())

@@ -52,15 +52,15 @@ namespace PelreLin
         }
         public void BTNCloseData()
         {
-            bool bool_dance = false;
+            bool bDance = false;
             if (BUYItemKey == "_IdxDance")
             {
-                bool_dance = true;
+                bDance = true;
             }
             BUYItemKey = "null";
             BUYItemIdx = -1;
             BUYPrice = -1;
-            uiMain.inventoryMng.SelectCharacterView(null,false, bool_dance);
+            uiMain.inventoryMng.SelectCharacterView(null,false, bDance);
         }
         public void SetData(string table_key, string idx_value)
         {
@@ -68,39 +68,39 @@ namespace PelreLin
             BUYItemIdx = int.Parse(idx_value);
 
             string name = "ITEM";            
-            string str2 = "?";
+            string itemNo = "?";
             if (table_key == keyIDXCharacter)
             {
                 name = Singleton<TextTableMain>.Instance.Find_IdxRegion("2062");//"캐릭터";          
-                str2 = string.Format("no.{0}", (BUYItemIdx + 1));
+                itemNo = string.Format("no.{0}", (BUYItemIdx + 1));
             }
             else if (table_key == keyIDXAccessorieHead)
             {
                 name = Singleton<TextTableMain>.Instance.Find_IdxRegion("2063");//"악세사리(HEAD)";
-                str2 = string.Format("no.{0}", BUYItemIdx);
+                itemNo = string.Format("no.{0}", BUYItemIdx);
             }
             else if (table_key == keyIDXAccessorieBody)
             {
                 name = Singleton<TextTableMain>.Instance.Find_IdxRegion("2064");//"악세사리(BODY)";
-                str2 = string.Format("no.{0}", BUYItemIdx);
+                itemNo = string.Format("no.{0}", BUYItemIdx);
             }
             else if (table_key == keyIDXAccessorieWeaponR)
             {
                 name = Singleton<TextTableMain>.Instance.Find_IdxRegion("2065");//"악세사리(WEAPONR)";
-                str2 = string.Format("no.{0}", BUYItemIdx);
+                itemNo = string.Format("no.{0}", BUYItemIdx);
             }
             else if (table_key == keyIDXDance)
             {
                 name = Singleton<TextTableMain>.Instance.Find_IdxRegion("2067");//"댄스";
-                str2 = string.Format("no.{0}", (BUYItemIdx + 1));
+                itemNo = string.Format("no.{0}", (BUYItemIdx + 1));
             }
             else if (table_key == keyIDXFace)
             {
                 name = Singleton<TextTableMain>.Instance.Find_IdxRegion("2066");//"표정";
-                str2 = string.Format("no.{0}", (BUYItemIdx + 1));
+                itemNo = string.Format("no.{0}", (BUYItemIdx + 1));
             }
-            string str3 = Singleton<TextTableMain>.Instance.Find_IdxRegion("2102");//"{0}의 {1}을 구매 하시겠습니까?";
-            TXT_noti.text = string.Format(str3, name, str2);
+            string buyQuestionFormat = Singleton<TextTableMain>.Instance.Find_IdxRegion("2102");//"{0}의 {1}을 구매 하시겠습니까?";
+            TXT_noti.text = string.Format(buyQuestionFormat, name, itemNo);
 
             BUYPrice = GameInfoDataBase.GetInstance().GetChart_ItemBuyPric(BUYItemKey, "dia");
             TXT_dia.text = string.Format("x{0}",BUYPrice);
