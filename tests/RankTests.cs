@@ -13,16 +13,16 @@ namespace PelreLin.Tests
         static readonly string[] Columns = { "mode1_unlimit_hScore", "mode2_unlimit_hScore", "rankUnlimitedtHighScore",
             "rank1DayHighScore", "rank7DayHighScore", "rank30DayHighScore" };
 
-        // Each player signs up on one server, is dressed as character (and dance) c, and scores in
+        // Each player signs up on one server, is dressed as the given character (and dance), and scores in
         // every column; the last one stays at home.
-        static void Players(params (string name, int score, int c)[] players)
+        static void Players(params (string name, int score, int character)[] players)
         {
             for (int i = 0; i < players.Length; i++)
             {
                 Game.SignUp(players[i].name, keepState: i > 0);
                 var row = Backend.GameInfo.GetPrivateContents("userFreedomInfo").GetReturnValuetoJSON()["rows"][0];
-                string c = players[i].c.ToString();
-                Backend.GameInfo.Update("userFreedomInfo", (string)row["inDate"]["S"], new Param().Add("_IdxCharacter", c).Add("_IdxDance", c));
+                string character = players[i].character.ToString();
+                Backend.GameInfo.Update("userFreedomInfo", (string)row["inDate"]["S"], new Param().Add("_IdxCharacter", character).Add("_IdxDance", character));
                 foreach (string column in Columns) Send(column, players[i].score);
             }
         }
@@ -35,7 +35,7 @@ namespace PelreLin.Tests
             Game.Do("wait 0.2");
         }
 
-        static T F<T>(object o, string name) =>
+        static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
 
         // The one character shown among the prefabs: its character and dance.
@@ -47,13 +47,13 @@ namespace PelreLin.Tests
 
         static CharacterStatus[] Slot(RankListMng rank, int i)
         {
-            var all = F<CharacterStatus[,]>(rank, "characterStatus_tapRank123");
+            var all = Field<CharacterStatus[,]>(rank, "characterStatus_tapRank123");
             return Enumerable.Range(0, all.GetLength(1)).Select(j => all[i, j]).ToArray();
         }
 
         static string[] Cells(Component list) =>
             list.GetComponentsInChildren<Transform>().Select(t => t.GetComponents<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name.StartsWith("ListInfoRank")))
-                .Where(m => m != null).Select(m => F<Text>(m, "fRank").text + " " + F<Text>(m, "fName").text + " " + F<Text>(m, "fScore").text).ToArray();
+                .Where(m => m != null).Select(m => Field<Text>(m, "fRank").text + " " + Field<Text>(m, "fName").text + " " + Field<Text>(m, "fScore").text).ToArray();
 
         [Fact]
         public void RankScreenShowsTheTopThreeDressedAndListsTheRestOncePerScreen()
@@ -64,9 +64,9 @@ namespace PelreLin.Tests
             Assert.True(Game.Active("loadingWindow"));
             Game.Do("wait 1");
             Assert.False(Game.Active("loadingWindow"));
-            Assert.Equal("Mode 1 ranking", F<Text>(rank, "TXT_tltle").text);
-            Assert.Same(F<Sprite>(rank, "IMG_btn_white"), F<Image>(rank, "IMG_mode1_btn").sprite);
-            Assert.Same(F<Sprite>(rank, "IMG_btn_gray"), F<Image>(rank, "IMG_mode2_btn").sprite);
+            Assert.Equal("Mode 1 ranking", Field<Text>(rank, "TXT_tltle").text);
+            Assert.Same(Field<Sprite>(rank, "IMG_btn_white"), Field<Image>(rank, "IMG_mode1_btn").sprite);
+            Assert.Same(Field<Sprite>(rank, "IMG_btn_gray"), Field<Image>(rank, "IMG_mode2_btn").sprite);
             Assert.Equal(new[] { "Bob 300 1/True", "Dee 220 3/True", "Ann 120 0/True" },
                 Enumerable.Range(0, 3).Select(i => Game.Text("fName" + i) + " " + Game.Text("fScore" + i) + " " + Shown(Slot(rank, i))));
             Assert.Equal(new[] { "4 Eve 80", "5 Cid 50" }, Cells(rank.listInitRankUnlimitedMode1HighScore));
@@ -86,9 +86,9 @@ namespace PelreLin.Tests
             rank.listInitRankUnlimitedMode2HighScore.gameObject.SetActive(true);
             Game.Do("press RankListMng SetRankInfoStart");
             Game.Do("wait 1");
-            Assert.Equal("Mode 2 ranking", F<Text>(rank, "TXT_tltle").text);
-            Assert.Same(F<Sprite>(rank, "IMG_btn_gray"), F<Image>(rank, "IMG_mode1_btn").sprite);
-            Assert.Same(F<Sprite>(rank, "IMG_btn_white"), F<Image>(rank, "IMG_mode2_btn").sprite);
+            Assert.Equal("Mode 2 ranking", Field<Text>(rank, "TXT_tltle").text);
+            Assert.Same(Field<Sprite>(rank, "IMG_btn_gray"), Field<Image>(rank, "IMG_mode1_btn").sprite);
+            Assert.Same(Field<Sprite>(rank, "IMG_btn_white"), Field<Image>(rank, "IMG_mode2_btn").sprite);
             Assert.Equal("Bob 20 2/True", Game.Text("fName0") + " " + Game.Text("fScore0") + " " + Shown(Slot(rank, 0)));
             Assert.Equal("5/True", Shown(Slot(rank, 1)));
             Assert.Equal("3n  none", Game.Text("fRank2") + " " + Game.Text("fName2") + Game.Text("fScore2") + " " + Shown(Slot(rank, 2)));
@@ -105,7 +105,7 @@ namespace PelreLin.Tests
         {
             Five();
             var rank = Game.Find<RankListMng>();
-            var list = F<ListInitBase>(rank, field);
+            var list = Field<ListInitBase>(rank, field);
             list.gameObject.SetActive(true);
             BackendSignUp.instance.StartCoroutine(BackendSignUp.instance.Rank_GetRankColumn(column));
             Game.Do("wait 0.2");
@@ -119,10 +119,10 @@ namespace PelreLin.Tests
             Game.Do("press " + cell.gameObject.name + " BTNUserInfoView");
             Game.Do("wait 0.5");
             var info = all[skip].Split(' ');
-            Assert.True(F<GameObject>(rank, "infoViewGameObject").activeSelf);
-            Assert.Equal(info[1] + " " + info[2], F<Text>(rank, "TXT_infoViewName").text + " " + F<Text>(rank, "TXT_infoViewScore").text);
-            int c = Array.IndexOf(new[] { "Ann", "Bob", "Cid", "Dee", "Eve" }, info[1]);
-            Assert.Equal(c + "/True", Shown(F<CharacterStatus[]>(rank, "characterStatus_infoView")));
+            Assert.True(Field<GameObject>(rank, "infoViewGameObject").activeSelf);
+            Assert.Equal(info[1] + " " + info[2], Field<Text>(rank, "TXT_infoViewName").text + " " + Field<Text>(rank, "TXT_infoViewScore").text);
+            int character = Array.IndexOf(new[] { "Ann", "Bob", "Cid", "Dee", "Eve" }, info[1]);
+            Assert.Equal(character + "/True", Shown(Field<CharacterStatus[]>(rank, "characterStatus_infoView")));
         }
 
         [Fact]

@@ -22,8 +22,8 @@ namespace PelreLin.Tests
 
         static string Row(string table, string key)
         {
-            var row = Backend.GameInfo.GetPrivateContents(table).GetReturnValuetoJSON()["rows"][0][key];
-            return row.ContainsKey("S") ? (string)row["S"] : row["N"].ToString();
+            var cell = Backend.GameInfo.GetPrivateContents(table).GetReturnValuetoJSON()["rows"][0][key];
+            return cell.ContainsKey("S") ? (string)cell["S"] : cell["N"].ToString();
         }
 
 

@@ -160,14 +160,14 @@ namespace PelreLin.Tests
         {
             SignUp("ping");
             Game.Do("open Setting");
-            int was = PhotonPingManager.regionPing[9];
+            int was = PhotonPingManager.regionPing[(int)CloudRegionCode.kr];
             try
             {
-                PhotonPingManager.regionPing[9] = 75;
+                PhotonPingManager.regionPing[(int)CloudRegionCode.kr] = 75;
                 Game.Do("wait 0.6");
                 Assert.Equal("Ping : 75ms", Game.Text("textServerPing"));
             }
-            finally { PhotonPingManager.regionPing[9] = was; }
+            finally { PhotonPingManager.regionPing[(int)CloudRegionCode.kr] = was; }
         }
 
         [Theory]
